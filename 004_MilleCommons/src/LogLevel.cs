@@ -1,0 +1,26 @@
+namespace Eu.Teltaza.MilleCommons.Beans
+{
+    /// <summary>
+    /// Log levels without notification
+    /// </summary>
+    public enum LogLevel
+    {
+        /// <summary> //0 </summary>
+        DEBUG,
+
+        /// <summary> //1 </summary>
+        INFO,
+
+        /// <summary> //2 </summary>
+        WARN,
+
+        /// <summary> //3 </summary>
+        ERROR,
+
+        /// <summary> //4 </summary>
+        FATAL,
+
+        /// <summary> //5 </summary>
+        OFF
+    }
+}

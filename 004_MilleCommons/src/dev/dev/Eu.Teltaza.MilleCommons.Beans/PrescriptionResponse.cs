@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace Eu.Teltaza.MilleCommons.Beans
+{
+    public class PrescriptionResponse : IPrescriptionResponse
+    {
+
+        public ResponseMetadata ResponseMetadata { get; set; }
+
+        public Dictionary<string, object> SessionParameters { get; set; }
+
+        public PrescriptionResponse(ResponseMetadata responseMetadata, Dictionary<string, object> sessionParameters)
+        {
+            this.SessionParameters = new Dictionary<string, object>();
+
+            if (responseMetadata.RegionalParameters.Count == 0)
+                responseMetadata.RegionalParameters = null;
+
+            this.ResponseMetadata = responseMetadata;
+            this.SessionParameters = sessionParameters;
+        }
+    }
+}

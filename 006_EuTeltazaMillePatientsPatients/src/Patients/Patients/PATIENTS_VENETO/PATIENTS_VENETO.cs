@@ -1,0 +1,79 @@
+using Eu.Teltaza.MilleCommons.Beans;
+using Eu.Teltaza.MilleCommons.FhirManager;
+using Eu.Teltaza.MilleCommons.Utility;
+using Hl7.Fhir.Model;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Eu.Teltaza.MillePatients
+{
+    public class PATIENTS_VENETO : PatientsHandler
+    {
+
+        /// <summary>
+        /// Operazione Get Patients
+        /// </summary>
+        /// <param name="forcedResponseForDebug">Parametro per debug: se valorizzato, viene usato come messaggio di risposta alla chiamata</param>
+        [Obsolete("metodo mantenuto per retrocompatibilità, utilizzare la nuova firma di GetPatientList", false)]
+        public override List<PatientFull> GetPatientList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, string forcedEndpoint, string forcedResponseForDebug = "")
+        {
+            return GetPatientList(titolare, cred, authCert, 0, forcedEndpoint, forcedResponseForDebug);
+        }
+
+        /// <summary>
+        /// Operazione Get Patients
+        /// </summary>
+        /// <param name="forcedResponseForDebug">Parametro per debug: se valorizzato, viene usato come messaggio di risposta alla chiamata</param>
+        public override List<PatientFull> GetPatientList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)
+        {
+            string endpoint = !string.IsNullOrWhiteSpace(forcedEndpoint) ? forcedEndpoint : _Patient_Endpoint;
+            Type typeModel = typeof(Bundle);
+            string[] requestUris = new string[2] { _Patient_Uri + titolare.CodiceFiscale, _Patient_Param_IstanceOf_Definition };
+            timeout = timeout != 0 ? timeout : 30000;
+            Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeModel, requestUris, tokenSAML, authCert, timeout, DelegateLogFunction, DelegateLogFileFunction);
+            return response.Entry.Select(p => new PatientFull()
+            {
+                CodiceFiscale = ((Patient)p.Resource).Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_CodiceFiscale)).Value,
+                IdAnagraficoDiProgetto = new KeyValuePair<string, string>("http://www.teltaza.eu/fhir/veneto/dossier/v7", ((Patient)p.Resource).Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_IdAnagraficoDiProgetto)).Value)
+            }).ToList();
+        }
+
+        /// <summary>
+        ///  Operazione Get Exemtions
+        /// </summary>
+        /// <param name="forcedResponseForDebug">Parametro per debug: se valorizzato, viene usato come messaggio di risposta alla chiamata</param>
+        [Obsolete("metodo mantenuto per retrocompatibilità, utilizzare la nuova firma di GetExemptionList", false)]
+        public override List<ExemptionOnPatient> GetExemptionList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, string forcedEndpoint, string forcedResponseForDebug = "")
+        {
+           return GetExemptionList(titolare, cred, authCert, 0, forcedEndpoint, forcedResponseForDebug);
+        }
+
+        public override Dictionary<string, PatientFull> GetPatientIdList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)
+        {
+            List<PatientFull> patList = GetPatientList(titolare, cred, authCert, timeout, forcedEndpoint, forcedResponseForDebug, tokenSAML);
+            Dictionary<string, PatientFull> result = null;
+
+            try
+            {
+                result = patList.ToDictionary(p => p.CodiceFiscale, p => p, StringComparer.OrdinalIgnoreCase);
+            }
+            catch (Exception e)
+            {
+                IEnumerable<IGrouping<string, PatientFull>> grouped = patList
+                    .GroupBy(p => p.CodiceFiscale)
+                    .Where(g => g.Count() > 1);
+
+                if (grouped.Count() > 0)
+                {
+                    string msg = string.Join(" | ", grouped.Select(g => g.Key));
+                    LogError("Verificare presenza di PAZIENTI DUPLICATI CF= " + msg + ", ma causa differenze in IdentificativoInterno e/o IdAnagraficoDiProgetto");
+                }
+
+                throw e;
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Eu.Teltaza.MilleCommons.Utility {
+    partial class DLL {
+        private List<int> shutDownList;
+
+        public void RegisterForShutdown(int instanceID) {
+            shutDownList.Add( instanceID);
+        }
+    }
+}
