@@ -72,5 +72,8 @@ namespace Eu.Teltaza.MilleCommons.Beans
         DO_NOT_PRINT, //7
         /// <summary> Choice to do redemption of the prescription in offline mode, and you don't wait for a reply and no number is assigned, you will need to synchronize it later </summary>
         DO_RED_WITHOUT_SEND //8
+        ,
+        /// <summary> //9..14 Scelte dell'utente sulla risposta del server </summary>
+        None, Send_Prescription, Print_Red, Don_t_Send_Prescription, Don_t_Send_Prescription_AND_Just_Print_It, Don_t_Send_Prescription_BUT_Suspend_It
     }
 }

@@ -37,5 +37,10 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
         /// <summary> //9 Errore nel tentativo di chiamataV4_doDematerializzaRicetta nel genesisPO (Solo per DEMAT) e SOLO per versione 4  </summary>
         EXCEPTION_ON_DO_DEMAT_PRESCRIPTION
+        ,
+
+        /// <summary> //10..17 Cause della sospensione asincrona e della rossa </summary>
+        AsyncConnectionError, AsyncMwPrescription, AsyncPrescriptionRejectionForceToRed, AsyncTimeoutError,
+        HandleToDoRedPrescription, RedNotAllowed, RedSuspensionFoundIup, SyncRedDevice
     }
 }

@@ -22,5 +22,9 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
         /// <summary> //5 </summary>
         OFF
+        ,
+
+        /// <summary> //6..11 Same levels in the other naming </summary>
+        Debug, Info, Warn, Error, Fatal, Information
     }
 }

@@ -10,5 +10,12 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
         /// <summary> //1 Error message for warning generic, syntax or unrecognized command errors </summary>
         Error
+        ,
+
+        /// <summary> //2 Warning message </summary>
+        Warning,
+
+        /// <summary> //3 Informational message written only in the row </summary>
+        Information
     }
 }

@@ -50,5 +50,11 @@ namespace Eu.Teltaza.MilleCommons.Beans
         /// 26: Partner.   
         /// </summary>
         Partner = 26
+        ,
+
+        /// <summary>
+        /// Utente di servizio del MMG.
+        /// </summary>
+        MMG_utenteServizio
     }
 }

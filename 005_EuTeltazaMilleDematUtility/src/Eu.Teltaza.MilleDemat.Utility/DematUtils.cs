@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Eu.Teltaza.MilleCommons.Beans;
-using Eu.Teltaza.MilleCommons.Contract;
 using System.Xml;
 
 namespace Eu.Teltaza.MilleDemat.Utility

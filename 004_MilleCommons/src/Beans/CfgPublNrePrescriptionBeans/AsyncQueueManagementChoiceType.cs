@@ -61,5 +61,12 @@ namespace Eu.Teltaza.MilleCommons.Beans
         ///            Modificare la ricetta ed inviarla nuovamente"
         ///           i parametri di ricetta sotto elementi di chiusura non avrebbero permesso l'invio </summary>
         ERROR_DATA_REQUIRED //13
+        ,
+        /// <summary> //14..26 Opzioni proposte all'utente sulla risposta del server </summary>
+        WaitForUserSelection, Send_Prescription, Dont_Send_Prescription,
+        Option_Connection_Error_Print_Red, Option_Connection_Error_Do_Red_Later, Option_Connection_Error_Suspend_Prescription,
+        Option_Rejection, Option_Rejection_Force, Option_Rejection_Error_Force_To_Red,
+        Option_Rejection_Error_Force_To_Red_Do_Red_Later, Option_Rejection_Error_Force_To_Red_Print_Now_Send_Later,
+        Success_Option_Force, Success_Option_Steady
     }
 }

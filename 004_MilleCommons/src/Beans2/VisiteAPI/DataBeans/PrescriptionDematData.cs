@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using System.Xml.Xsl;
 using System.Xml;
 using System.Xml.Schema;
+using Eu.Teltaza.Mille.LSTP.MW_PUBL_IMPEGNATIVA_OBJ_to_XML;
 
 
 
@@ -93,12 +94,12 @@ namespace Eu.Teltaza.MilleCommons.Beans
                     new XElement("NSP_DETAGGI",
                     new XElement("ASSISTITO",
                     new XAttribute("N1", "310"),
-                    new XElement("COGNOMEPZ", pazienteDemat.CodiceSanitario),
-                    new XElement("NOMEPZ", pazienteDemat.AssistitoSsn),
+                    new XElement("COGNOMEPZ", pazienteDemat.Cognome),
+                    new XElement("NOMEPZ", pazienteDemat.Nome),
                     new XElement("ANAGRAFICAPZ",
-                    new XElement("CODFISCPZ", pazienteDemat.Cognome),
-                    new XElement("INDINPUTASSACC", pazienteDemat.Nome),
-                    new XElement("SESSOPZ", pazienteDemat.CodiceFiscale),
+                    new XElement("CODFISCPZ", pazienteDemat.CodiceFiscale),
+                    new XElement("INDINPUTASSACC", pazienteDemat.CodiceSanitario),
+                    new XElement("SESSOPZ", pazienteDemat.AssistitoSsn),
                     new XElement("PERSFISPZ", pazienteDemat.Titolo),
                     new XElement("SESSOPZ", pazienteDemat.Sesso == Sesso.Maschio ? "M" : "F"),
                     new XElement("EMAILPERSONALE", pazienteDemat.Email),
