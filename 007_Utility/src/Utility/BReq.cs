@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Http;
 using System.Xml;
 using System.Threading.Tasks;
-using Eu.Teltaza.MilleCommons.Exceptions;
 using Eu.Teltaza.MilleCommons.Beans;
 
 namespace Eu.Teltaza.MilleCommons.Utility

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using Eu.Teltaza.MilleCommons.Beans;
-using Eu.Teltaza.MilleCommons.Exceptions;
 
 namespace Eu.Teltaza.MilleCommons.Utility
 {

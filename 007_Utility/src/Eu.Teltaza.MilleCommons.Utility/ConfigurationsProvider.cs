@@ -1,0 +1,20 @@
+using System.Configuration;
+
+namespace Eu.Teltaza.MilleCommons.Utility
+{
+    /// <summary>
+    /// Indirizzi dei servizi: dagli appSettings del programma, altrimenti quelli di produzione
+    /// </summary>
+    public static class ConfigurationsProvider
+    {
+        public static string ElencoAssistitiMEF => Get("ElencoAssistitiMEF", "https://medici.sistemats.it/ElencoAssistitiWeb/services/ElencoAssistiti");
+
+        public static string ElencoEsentiRedditoMEF => Get("ElencoEsentiRedditoMEF", "https://medici.sistemats.it/EsenzioniRedditoWeb/services/ListaEsentiReddito");
+
+        private static string Get(string key, string defaultValue)
+        {
+            string value = ConfigurationManager.AppSettings[key];
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
+    }
+}

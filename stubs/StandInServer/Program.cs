@@ -1,0 +1,22 @@
+// Stand-in server program: starts the stand-in services on this machine and waits until it is stopped.
+using System;
+using System.Threading;
+
+namespace StandIn
+{
+    public static class Program
+    {
+        /// <summary>
+        /// StandInServer.exe: the SISS gateway on 127.0.0.1:8000 (the address that SissRequest calls)
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            using (var siss = new Server(8000, Siss.Handle))
+            {
+                Console.WriteLine("SISS gateway: " + siss.Url);
+                Console.WriteLine("Stand-in server running; Ctrl+C stops it.");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using Eu.Teltaza.MilleCommons.Beans;
+using Eu.Teltaza.MilleCommons.Utility;
+using StandIn;
+using Xunit;
+
+namespace Mille.Tests
+{
+    public class HttpAndSissTests
+    {
+        /// <summary> Echoes method, content type, authorization and body; "/denied" answers 401 </summary>
+        private static int Echo(HttpListenerRequest request, string body, out string contentType, out string answer)
+        {
+            contentType = "text/plain";
+            answer = request.HttpMethod + "|" + request.ContentType + "|" + request.Headers["Authorization"] + "|" + body.TrimEnd();
+            return request.Url.AbsolutePath == "/denied" ? 401 : 200;
+        }
+
+        [Fact]
+        public void BReq_GetAndPostForms()
+        {
+            var breq = new BReq();
+            // HttpGet leaves its response open: each GET goes to a server of its own
+            using (var server = new Server(Server.FreePort(), Echo))
+                Assert.Equal("GET|||", breq.HttpGet(server.Url));
+            using (var server = new Server(Server.FreePort(), Echo))
+                Assert.Equal("GET|||", breq.HttpGet(server.Url, 5000));
+            using (var server = new Server(Server.FreePort(), Echo))
+            {
+
+                string wrapped = "<?xml version=\"1.0\" encoding=\"utf-8\"?><valore>a&lt;b</valore>";
+                Assert.Equal("POST|text/xml|Basic eA==|" + wrapped, breq.HttpPost(server.Url, "a<b", auth: "Basic eA=="));
+                Assert.StartsWith("POST|text/xml; charset=utf-8||" + wrapped, breq.HttpPostImproved(server.Url, "a<b"));
+                Assert.Equal("POST|application/json; charset=utf-8|Basic eA==|{}", breq.HttpPostWithClient(server.Url, "{}", "application/json", "Basic eA=="));
+                Assert.Equal("POST|text/xml||<x/>", BReq.WebApiCallFast(server.Url, "<x/>", 5000));
+                Assert.Equal("POST|text/plain||p", breq.WebApiCall("http://127.0.0.1", new Uri(server.Url).Port, "/m", "p", "text/plain"));
+
+                Assert.Equal("Utente non autorizzato: Unauthorized", Assert.Throws<Exception>(() => breq.HttpPost(server.Url + "denied", "x")).Message);
+                Assert.Equal("Utente non autorizzato: Unauthorized", Assert.Throws<Exception>(() => breq.HttpPostImproved(server.Url + "denied", "x")).Message);
+                Assert.Equal("Utente non autorizzato: Unauthorized", Assert.Throws<Exception>(() => breq.HttpPostWithClient(server.Url + "denied", "x")).Message);
+            }
+            Assert.ThrowsAny<Exception>(() => BReq.WebApiCallFast("http://127.0.0.1:" + Server.FreePort(), "<x/>", 2000));
+        }
+
+        [Fact]
+        public void SissRequest_SendData_ToTheSissStandIn()
+        {
+            using (new Server(8000, Siss.Handle))
+            {
+                var answer = new SissResponse(SissRequest.SendData("<ICCE.inviaRicetta><codiceFiscaleAssistito>RSSMRA80A01H501U</codiceFiscaleAssistito><progressivoPrescrizione>7</progressivoPrescrizione><prestazione><quantita>1</quantita></prestazione></ICCE.inviaRicetta>"), "ICCE");
+                Assert.Equal(sissPrescriptionType.Promemoria, answer.PrescriptionType());
+                Assert.StartsWith("0300A", answer.numeroRicettaElettronica);
+
+                var refused = new SissResponse(SissRequest.SendData("<ICCE.inviaRicetta><codiceFiscaleAssistito>X</codiceFiscaleAssistito></ICCE.inviaRicetta>"), "ICCE");
+                Assert.Equal(sissPrescriptionType.Errore, refused.PrescriptionType());
+                Assert.Equal("E001 Codice fiscale assistito non valido", refused.GetMessage);
+
+                var white = new SissResponseBianche(SissRequest.SendData("<ICCE.inviaRicettaBianca><codiceFiscaleAssistito>RSSMRA80A01H501U</codiceFiscaleAssistito><prestazione><quantita>1</quantita></prestazione></ICCE.inviaRicettaBianca>"), "ICCE");
+                Assert.Equal(sissPrescriptionType.Promemoria, white.PrescriptionType());
+                Assert.StartsWith("1900B", white.nrbe);
+            }
+        }
+
+        [Fact]
+        public void SissResponse_OnEachKindOfAnswer()
+        {
+            const string ok = "<rispostaRicettaPrescrittore><esitoServizio>OK</esitoServizio><identificativoUnivoco>IUP1</identificativoUnivoco><numeroRicettaElettronica>0300A1</numeroRicettaElettronica><codiceAutenticazioneMEF>99</codiceAutenticazioneMEF></rispostaRicettaPrescrittore>";
+            const string warnings = "<listaWarning><w><codiceWarning>W1</codiceWarning><descWarning>Quantità assunta</descWarning><nomeCampo>quantita</nomeCampo></w></listaWarning>";
+            Assert.Equal(sissPrescriptionType.Promemoria, new SissResponse("<SissResponse>" + ok + "</SissResponse>", "ICCE").PrescriptionType());
+            var withWarning = new SissResponse("<SissResponse>" + ok + warnings + "</SissResponse>", "ICCE_2019");
+            Assert.Equal(sissPrescriptionType.PromemoriaConWarning, withWarning.PrescriptionType());
+            Assert.Equal("Quantità assunta (quantita)", withWarning.GetMessage);
+
+            var red = new SissResponse("<SissResponse><rispostaRicettaPrescrittore><identificativoUnivoco>IUP1</identificativoUnivoco></rispostaRicettaPrescrittore></SissResponse>", "ICCE");
+            Assert.Equal(sissPrescriptionType.Rossa, red.PrescriptionType());
+            Assert.Equal("Verrà stampata una ricetta rossa.", red.GetMessage);
+            var downgrade = new SissResponse("<SissResponse><rispostaRicettaPrescrittore><identificativoUnivoco>IUP1</identificativoUnivoco><motivazioniDowngradeRE><m><descrizioneMotivazione>Farmaco non demat</descrizioneMotivazione><nomeCampoDowngradeRE>farmaco</nomeCampoDowngradeRE></m></motivazioniDowngradeRE></rispostaRicettaPrescrittore></SissResponse>", "ICCE");
+            Assert.Equal(sissPrescriptionType.RossaDowngrade, downgrade.PrescriptionType());
+            Assert.Equal("Farmaco non demat (farmaco)", downgrade.GetMessage);
+
+            var errors = new SissResponse("<SissResponse><esitoNegativo><listaEccezioni><e><codiceEccezione>E1</codiceEccezione><descEccezione>Errore</descEccezione></e><e><descEccezioneCampo>Campo errato</descEccezioneCampo><nomeCampo>cf</nomeCampo></e></listaEccezioni></esitoNegativo></SissResponse>", "ICCE");
+            Assert.Equal(sissPrescriptionType.Errore, errors.PrescriptionType());
+            Assert.Equal("E1 Errore" + Environment.NewLine + "Campo errato (cf)", errors.GetMessage);
+
+            const string fault = "<soap-env:Envelope xmlns:soap-env='http://schemas.xmlsoap.org/soap/envelope/'><soap-env:Body><soap-env:Fault><faultcode>F1</faultcode><faultstring>{0}</faultstring></soap-env:Fault></soap-env:Body></soap-env:Envelope>";
+            var soapFault = new SissResponse(string.Format(fault, "Errore"), "ICCE");
+            Assert.Equal(sissPrescriptionType.Errore, soapFault.PrescriptionType());
+            Assert.Equal("F1 Errore", soapFault.GetMessage);
+            Assert.Contains("KONX010011", new SissResponse(string.Format(fault, "KONX010011"), "ICCE").GetMessage);
+
+            Assert.Equal("OK", new SissResponse("<SissResponse><rispostaRicettaAnnullata><esitoServizio>OK</esitoServizio></rispostaRicettaAnnullata></SissResponse>", "ICCE").esitoServizio);
+            Assert.Equal("P", new SissResponse("<SissResponse><rispostaPromemoria><promemoriaRE>P</promemoriaRE></rispostaPromemoria></SissResponse>", "ICCE").promemoriaRE);
+
+            var white = new SissResponseBianche("<SissResponse><rispostaRicetta><nrbe>1900B1</nrbe><pinNrbe>1234</pinNrbe></rispostaRicetta>" + warnings + "</SissResponse>", "ICCE");
+            Assert.Equal(sissPrescriptionType.PromemoriaConWarning, white.PrescriptionType());
+            Assert.Equal("1234", white.pinNrbe);
+            Assert.Equal(sissPrescriptionType.Errore, new SissResponseBianche("<SissResponse><rispostaRicetta/></SissResponse>", "ICCE").PrescriptionType());
+            Assert.Equal(sissPrescriptionType.Errore, new SissResponseBianche(string.Format(fault, "Errore"), "ICCE").PrescriptionType());
+            Assert.Equal(sissPrescriptionType.Errore, new SissResponseBianche("<SissResponse><esitoNegativo><listaEccezioni><e><codiceEccezione>E1</codiceEccezione></e></listaEccezioni></esitoNegativo></SissResponse>", "ICCE").PrescriptionType());
+        }
+
+        [Fact]
+        public void Crypto_EncryptAndDecryptBack()
+        {
+            string encrypted = Crypto.EncryptText("segreto");
+            Assert.NotEqual("segreto", encrypted);
+            Assert.Equal("segreto", Crypto.Decrypt(encrypted, "PLACEHOLDER_KEY"));
+            Assert.Equal("segreto chiaro \n", Crypto.DecryptText(encrypted + " chiaro"));
+        }
+
+        [Fact]
+        public void DelegateLogHelper_PassesLevelLoggerAndFileNames()
+        {
+            var lines = new List<string>();
+            var files = new List<string>();
+            var helper = new DelegateLogHelper((s, l, n, e) => lines.Add(l + "|" + n + "|" + s), (s, f, o) => files.Add(f + "|" + o + "|" + s));
+
+            helper.LogError("errore", null, "Invio");
+            helper.LogDebug("debug");
+            helper.LogRequest("<req/>", "InvioPrescritto");
+            helper.LogResponse("<res/>", "InvioPrescritto", ".json");
+            helper.LogFile("testo", "pds.xml", true);
+
+            Assert.Equal("Error|Invio|errore", lines[0]);
+            Assert.StartsWith("Debug|", lines[1]);
+            Assert.NotEqual("Debug||debug", lines[1]);
+            Assert.Equal(new[] { "_InvioPrescritto_request_.xml|False|<req/>", "_InvioPrescritto_response_.json|False|<res/>", "pds.xml|True|testo" }, files);
+        }
+
+        [Theory]
+        [InlineData("Policy Falsified: Rejected by policy", MefErrorType.RejectedByPolicy)]
+        [InlineData("Password scaduta", MefErrorType.PasswordExpired)]
+        [InlineData("Utente scaduto", MefErrorType.Unauthorized)]
+        [InlineData("Credenziali invalide", MefErrorType.Unauthorized)]
+        [InlineData("Utente disabilitato", MefErrorType.UserDisabled)]
+        [InlineData("Utente non valido", MefErrorType.Unauthorized)]
+        [InlineData("The request failed with HTTP status 401: Unauthorized", MefErrorType.Unauthorized)]
+        [InlineData("The operation has timed out (Timeout)", MefErrorType.ServerUnreachable)]
+        [InlineData("altro errore", MefErrorType.RejectedByPolicy)]
+        public void MefErrorMessage_MapsEachTextToItsType(string text, MefErrorType expected)
+        {
+            var ex = Assert.Throws<MefException>(() => MefErrorMessage.ManageExceptionMessage(new Exception(text)));
+            Assert.Equal(expected, ex.ErrorType);
+        }
+    }
+}
