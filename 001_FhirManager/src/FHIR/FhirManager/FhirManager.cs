@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Security;
 using System.Reflection;
 using System.Text;
+using Patient = Hl7.Fhir.Model.Patient;
 
 namespace Eu.Teltaza.MilleCommons.FhirManager
 {
