@@ -402,6 +402,22 @@ namespace Eu.Teltaza.MillePatients
             }
         }
 
+        /// <summary>
+        /// Il paziente, per codice fiscale, dall'elenco MEF degli assistiti del medico; null se non è tra i suoi assistiti
+        /// </summary>
+        public override MilleCommons.Beans.PatientFull GetPatient(string patientId,
+            MilleCommons.Beans.IPractitioner referringPractitioner,
+            MilleCommons.Beans.ICredentials cred,
+            X509Certificate2 authCert,
+            int timeout = 0,
+            string forcedEndpoint = "",
+            string forcedResponseForDebug = "",
+            string tokenSAML = null)
+        {
+            return GetPatientList(referringPractitioner, cred, authCert, timeout, forcedEndpoint, forcedResponseForDebug, tokenSAML)
+                ?.FirstOrDefault(p => string.Equals(p.CodiceFiscale, patientId, StringComparison.OrdinalIgnoreCase));
+        }
+
         private static DateTime? ToDateOrNull(string value)
         {
             DateTime? date = value.StringToDate();

@@ -11,6 +11,8 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
         public static string ElencoEsentiRedditoMEF => Get("ElencoEsentiRedditoMEF", "https://medici.sistemats.it/EsenzioniRedditoWeb/services/ListaEsentiReddito");
 
+        public static string PazientiVenetoFHIR => Get("PazientiVenetoFHIR", "https://fhir.regione.veneto.it/fhir");
+
         private static string Get(string key, string defaultValue)
         {
             string value = ConfigurationManager.AppSettings[key];

@@ -11,6 +11,40 @@ namespace Eu.Teltaza.MilleCommons.Beans.Beans
     /// </summary>
     public static class GenericExtensionMethods
     {
+        /// <summary> codiceErrore dell'elenco esenti MEF: nessun errore </summary>
+        public const string OK_KEY = "0";
+
+        /// <summary> codiceMessaggio dell'elenco assistiti MEF che non segnala anomalie (esito dell'elaborazione) </summary>
+        public const string KO_KEY = "0000";
+
+        /// <summary> codiceErrore dell'elenco esenti MEF: nessun esente trovato </summary>
+        public const string MEF_EXEMPTION_NOT_FOUND_KEY = "1";
+
+        /// <summary>
+        /// Serializzazione XML dell'oggetto
+        /// </summary>
+        public static string Serialize<T>(this T value, bool indent = false)
+        {
+            var serializer = new System.Xml.Serialization.XmlSerializer(value.GetType());
+            using (var text = new System.IO.StringWriter())
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = indent }))
+            {
+                serializer.Serialize(writer, value);
+                writer.Flush();
+                return text.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Deserializzazione XML della stringa
+        /// </summary>
+        public static T Deserialize<T>(this string xml)
+        {
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(T));
+            using (var text = new System.IO.StringReader(xml))
+                return (T)serializer.Deserialize(text);
+        }
+
         /// <summary>
         /// Equivalent string to hex
         /// </summary>

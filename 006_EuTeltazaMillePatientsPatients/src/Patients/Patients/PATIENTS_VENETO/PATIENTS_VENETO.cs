@@ -5,11 +5,21 @@ using Hl7.Fhir.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using Patient = Hl7.Fhir.Model.Patient;
 
 namespace Eu.Teltaza.MillePatients
 {
     public class PATIENTS_VENETO : PatientsHandler
     {
+        /// <summary> Server FHIR regionale (impostazione PazientiVenetoFHIR) </summary>
+        private string _Patient_Endpoint => ConfigurationsProvider.PazientiVenetoFHIR;
+
+        /// <summary> Pazienti che hanno il medico (codice fiscale in coda) come medico di base </summary>
+        private const string _Patient_Uri = "general-practitioner:identifier=" + FHIRConstants._Identifier_CodiceFiscale + "|";
+
+        /// <summary> Pazienti soggetto di un piano di cura di presa in carico non annullato </summary>
+        private const string _Patient_Param_IstanceOf_Definition = "_has:CarePlan:subject:definition=PlanDefinition/presa-in-carico-mmg";
 
         /// <summary>
         /// Operazione Get Patients
@@ -47,6 +57,39 @@ namespace Eu.Teltaza.MillePatients
         public override List<ExemptionOnPatient> GetExemptionList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, string forcedEndpoint, string forcedResponseForDebug = "")
         {
            return GetExemptionList(titolare, cred, authCert, 0, forcedEndpoint, forcedResponseForDebug);
+        }
+
+        /// <summary>
+        /// Esenzioni per reddito: le fornisce il servizio nazionale MEF, come per PATIENTS_MEF
+        /// </summary>
+        public override List<ExemptionOnPatient> GetExemptionList(IPractitioner titolare, ICredentials cred, X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)
+        {
+            var mef = new PATIENTS_MEF { DelegateLogFunction = DelegateLogFunction, DelegateLogFileFunction = DelegateLogFileFunction };
+            return mef.GetExemptionList(titolare, cred, authCert, timeout, forcedEndpoint, forcedResponseForDebug, tokenSAML);
+        }
+
+        /// <summary>
+        /// Il paziente dal server FHIR regionale, per codice fiscale; null se non c'è
+        /// </summary>
+        public override PatientFull GetPatient(string patientId, IPractitioner referringPractitioner, ICredentials cred, X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)
+        {
+            string endpoint = !string.IsNullOrWhiteSpace(forcedEndpoint) ? forcedEndpoint : _Patient_Endpoint;
+            string[] criteria = { "identifier=" + FHIRConstants._Identifier_CodiceFiscale + "|" + patientId };
+            Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeof(Bundle), criteria, tokenSAML, authCert, timeout != 0 ? timeout : 30000, DelegateLogFunction, DelegateLogFileFunction);
+            var patient = (Patient)response.Entry.FirstOrDefault()?.Resource;
+            if (patient == null)
+                return null;
+            var name = patient.Name.FirstOrDefault();
+            DateTime.TryParse(patient.BirthDate, out DateTime birthDate);
+            return new PatientFull()
+            {
+                CodiceFiscale = patient.Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_CodiceFiscale)).Value,
+                Cognome = name?.Family,
+                Nome = name == null ? null : string.Join(" ", name.Given),
+                Sesso = patient.Gender == AdministrativeGender.Male ? Sesso.Maschio : patient.Gender == AdministrativeGender.Female ? Sesso.Femmina : (Sesso?)null,
+                NascitaData = patient.BirthDate == null ? (DateTime?)null : birthDate,
+                IdAnagraficoDiProgetto = new KeyValuePair<string, string>(FHIRConstants._Identifier_IdAnagraficoDiProgetto, patient.Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_IdAnagraficoDiProgetto))?.Value)
+            };
         }
 
         public override Dictionary<string, PatientFull> GetPatientIdList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)

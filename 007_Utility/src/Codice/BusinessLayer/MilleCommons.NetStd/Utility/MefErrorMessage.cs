@@ -31,6 +31,17 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     + "Contattare Help Desk Progetto Tessera Sanitaria (800.030.070) per segnalare il problema";
         #endregion
 
+        #region Frammenti (minuscoli) dei testi di errore dei servizi MEF
+        public static string MSG_COMM_AUTHENTICATION_ERROR = "unauthorized";
+        public static string MSG_COMM_PASSW_EXPIRED = "password scaduta";
+        public static string MSG_COMM_CRED_NOT_VALID = "credenziali invalide";
+        public static string MSG_COMM_CRED_NOT_VALID_1 = "utente non valido";
+        public static string MSG_COMM_USER_DISABLED = "utente disabilitato";
+        public static string MSG_COMM_CF_CRED_NOT_VALID = "codice fiscale non corrispondente";
+        public static string MSG_COMM_TWO_WAY_ERROR = "secure channel";
+        public static string MSG_COMM_NON_RAGG = "timed out";
+        #endregion
+
         public static void ManageExceptionMessage(Exception ex)
         {
             if (ex.Message != null)
@@ -113,7 +124,19 @@ namespace Eu.Teltaza.MilleCommons.Utility
         /// <summary>
         /// Errore di utente disabilitato
         /// </summary>
-        UserDisabled
+        UserDisabled,
+        /// <summary>
+        /// Errore non classificato
+        /// </summary>
+        Unknown,
+        /// <summary>
+        /// Errore di autenticazione (credenziali o certificato)
+        /// </summary>
+        AuthenticationError,
+        /// <summary>
+        /// Servizio non raggiunto entro il timeout
+        /// </summary>
+        Timeout
     }
 
     /// <summary>
