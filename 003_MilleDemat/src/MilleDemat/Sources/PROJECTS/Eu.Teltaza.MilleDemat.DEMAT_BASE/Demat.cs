@@ -1,6 +1,5 @@
 using Eu.Teltaza.MilleCommons.Beans;
 using Eu.Teltaza.MilleCommons.Beans.Beans;
-using Eu.Teltaza.MilleCommons.Contract;
 using Eu.Teltaza.MilleCommons.Utility;
 using Eu.Teltaza.MilleDemat.Properties;
 using Eu.Teltaza.MilleDemat.Utility;
