@@ -26,7 +26,7 @@
           <xsl:if test="string(RegionalInformation)"><fo:block><xsl:value-of select="RegionalInformation"/></fo:block></xsl:if>
           <xsl:if test="string(ComunicationForMemo)"><fo:block><xsl:value-of select="ComunicationForMemo"/></fo:block></xsl:if>
           <fo:block space-before="6mm">Medico: <xsl:value-of select="Nominativo"/> - <xsl:value-of select="CF_MEDICO_3of9"/></fo:block>
-          <fo:block>Data: <xsl:value-of select="DataCompilazione"/></fo:block>
+          <fo:block>Data: <xsl:value-of select="substring(DataCompilazione, 1, 10)"/></fo:block>
         </fo:flow>
       </fo:page-sequence>
     </fo:root>

@@ -1,5 +1,6 @@
 // Stand-in MEF/SOGEI web services (SOAP 1.1): patient list and income exemptions of the doctor who signs in
-// with HTTP Basic; the users, PINs, patients and exemptions come from the stand-in's data file.
+// with HTTP Basic, and the demat services (MefDemat.cs); the users, PINs, patients and exemptions come from the
+// stand-in's data file.
 using System;
 using System.IO;
 using System.Linq;
@@ -59,8 +60,8 @@ namespace StandIn
         private static XElement Fields(string name, XElement source) =>
             new XElement(name, source.Attributes().Select(a => new XElement(a.Name.LocalName, a.Value)));
 
-        private static XElement Response(XElement operation, params object[] content) =>
-            new XElement(operation.Name + "Response", new XElement(operation.Name.LocalName + "Return", content));
+        private static XElement Response(XElement operation, string returnName, params object[] content) =>
+            new XElement(operation.Name + "Response", new XElement(returnName, content));
 
         private XElement Answer(XElement user, XElement operation)
         {
@@ -69,14 +70,14 @@ namespace StandIn
                 case "visualizzaElencoAssistiti":
                     var request = operation.Elements().First();
                     if (Decrypt((string)request.Element("pinCodeIn")) != (string)user.Attribute("pin"))
-                        return Response(operation, new XElement("listaMessaggi", new XElement("item",
+                        return Response(operation, "visualizzaElencoAssistitiReturn", new XElement("listaMessaggi", new XElement("item",
                             new XElement("codiceMessaggio", "E03"), new XElement("descrizioneMessaggio", "Credenziali invalide: PIN errato"))));
-                    return Response(operation,
+                    return Response(operation, "visualizzaElencoAssistitiReturn",
                         new XElement("arrayRecordAssistitiOut", user.Elements("Patient").Select(p => Fields("item", p))),
                         new XElement("listaMessaggi", new XElement("item", new XElement("codiceMessaggio", "0000"), new XElement("descrizioneMessaggio", "Elaborazione terminata correttamente"))));
                 case "listaEsentiPerReddito":
                     var exemptions = user.Elements("Exemption").ToList();
-                    return Response(operation,
+                    return Response(operation, "listaEsentiPerRedditoReturn",
                         new XElement("codiceErrore", exemptions.Any() ? "0" : "1"),
                         new XElement("descrizioneErrore", exemptions.Any() ? "Nessun errore" : "Nessun esente trovato"),
                         new XElement("assistitiEsenti", exemptions.Select(e => Fields("item", e))));

@@ -11,6 +11,14 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
         public static string ElencoEsentiRedditoMEF => Get("ElencoEsentiRedditoMEF", "https://medici.sistemats.it/EsenzioniRedditoWeb/services/ListaEsentiReddito");
 
+        public static string InvioPrescrittoMEF => Get("InvioPrescrittoMEF", "https://demservice.sanita.finanze.it/DemRicettaPrescrittoServicesWeb/services/demInvioPrescritto");
+
+        public static string InvioPrescrittoRicettaBiancaMEF => Get("InvioPrescrittoRicettaBiancaMEF", "https://demservice.sanita.finanze.it/DemRicettaBiancaServicesWeb/services/demInvioPrescrittoRicettaBianca");
+
+        public static string AnnullaPrescrittoMEF => Get("AnnullaPrescrittoMEF", "https://demservice.sanita.finanze.it/DemRicettaPrescrittoServicesWeb/services/demAnnullaPrescritto");
+
+        public static string AnnullaPrescrittoRicettaBiancaMEF => Get("AnnullaPrescrittoRicettaBiancaMEF", "https://demservice.sanita.finanze.it/DemRicettaBiancaServicesWeb/services/demAnnullaPrescrittoRicettaBianca");
+
         public static string PazientiVenetoFHIR => Get("PazientiVenetoFHIR", "https://fhir.regione.veneto.it/fhir");
 
         private static string Get(string key, string defaultValue)

@@ -297,7 +297,7 @@ namespace Eu.Teltaza.MilleDemat
             Auth2F = inputPrescriptionDemat.Actors.Auth2F;
 
             prescriptionData = inputPrescriptionDemat.PrescriptionData;
-            xmlImpegnativaMw = inputPrescriptionDemat.PrescriptionData.GetPublImpegnativaXml(paziente);
+            xmlImpegnativaMw = paziente == null ? null : inputPrescriptionDemat.PrescriptionData.GetPublImpegnativaXml(paziente);
 
             readOnlyMetadata = new ReadOnlyMetadata(inputPrescriptionDemat.PrescriptionMetadata);
 
