@@ -24,7 +24,7 @@ namespace StandIn
         {
             contentType = "application/fhir+xml";
             string[] path = request.Url.AbsolutePath.Trim('/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            Resource result = null;
+            Resource result;
             int status = 200;
             lock (resources)
             {
@@ -32,12 +32,16 @@ namespace StandIn
                     result = Transaction(new FhirXmlParser().Parse(body) as Bundle);
                 else if (request.HttpMethod == "GET" && path.Length == 1)
                     result = Search(path[0], request.Url.Query.TrimStart('?'));
-                else if (request.HttpMethod == "GET" && path.Length == 2 && (result = Get(path[0], path[1])) == null)
+                else if (request.HttpMethod == "GET" && path.Length == 2)
                 {
-                    result = Outcome("not-found", "Risorsa " + path[0] + "/" + path[1] + " non trovata");
-                    status = 404;
+                    result = Get(path[0], path[1]);
+                    if (result == null)
+                    {
+                        result = Outcome("not-found", "Risorsa " + path[0] + "/" + path[1] + " non trovata");
+                        status = 404;
+                    }
                 }
-                else if (!(request.HttpMethod == "GET" && path.Length == 2))
+                else
                     result = Outcome("not-supported", "Operazione non supportata: " + request.HttpMethod + " " + request.Url.AbsolutePath);
             }
             if (result is OperationOutcome && status == 200)

@@ -58,7 +58,7 @@ namespace StandIn
                         new XElement(white ? "nrbe" : "nre", code),
                         refused ? null : new XElement(white ? "pinNrbe" : "codAutenticazione", Digits(code + patient, 6)),
                         new XElement("codEsitoInserimento", refused ? "9999" : errors.Any() ? "0001" : "0000"),
-                        new XElement("ElencoErrori", errors));
+                        new XElement("elencoErrori", errors));
                 }
                 if (name.StartsWith("annullaPrescritto"))
                 {

@@ -23,7 +23,7 @@ namespace Eu.Teltaza.MilleDemat
         private const string ESITO_OK = "0000";
         private const string ESITO_OK_CON_AVVISI = "0001";
 
-        private static X509Certificate2 SogeiCertificate => new X509Certificate2(MillePatients.Properties.Resources.SanitelCF);
+        private static readonly X509Certificate2 SogeiCertificate = new X509Certificate2(MillePatients.Properties.Resources.SanitelCF);
 
         protected override bool IsIupRequiredForDemat() => false;
         protected override bool IsIupRequiredForRed() => false;
@@ -173,7 +173,7 @@ namespace Eu.Teltaza.MilleDemat
         private static ServerResponseStatusType Outcome(XmlDocument answer, string esitoPath, out string notifyMessage, out string internalMessage)
         {
             string esito = MilleUtils.GetValue(answer, esitoPath);
-            notifyMessage = string.Join(Environment.NewLine, answer.SelectNodes("/*/ElencoErrori/Errore | /*/elencoErrori/Errore").Cast<XmlNode>()
+            notifyMessage = string.Join(Environment.NewLine, answer.SelectNodes("/*/elencoErrori/Errore").Cast<XmlNode>()
                 .Select(error => error["codEsito"]?.InnerText + " " + error["esito"]?.InnerText));
             internalMessage = "esito " + esito + (notifyMessage.Length > 0 ? ": " + notifyMessage : string.Empty);
             return esito == ESITO_OK ? ServerResponseStatusType.DONE : esito == ESITO_OK_CON_AVVISI ? ServerResponseStatusType.DONE_WARNING : ServerResponseStatusType.REJECTED;

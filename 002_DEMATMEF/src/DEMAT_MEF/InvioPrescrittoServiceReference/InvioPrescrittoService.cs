@@ -100,7 +100,7 @@ namespace Eu.Teltaza.MilleDemat.InvioPrescrittoServiceReference
 
         [XmlArray(Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         [XmlArrayItem("Errore", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
-        public ErroreRicetta[] ElencoErrori { get; set; }
+        public ErroreRicetta[] elencoErrori { get; set; }
     }
 
     [Serializable]
@@ -116,7 +116,7 @@ namespace Eu.Teltaza.MilleDemat.InvioPrescrittoServiceReference
 
         [XmlArray(Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         [XmlArrayItem("Errore", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
-        public ErroreRicetta[] ElencoErrori { get; set; }
+        public ErroreRicetta[] elencoErrori { get; set; }
     }
 
     [Serializable]
