@@ -85,7 +85,7 @@ namespace Example
 
         private static void Log(string text, LogLevel level, string logger, Exception ex)
         {
-            if (level == LogLevel.Error || level == LogLevel.ERROR || level == LogLevel.Fatal || level == LogLevel.Warn)
+            if (level == LogLevel.ERROR || level == LogLevel.FATAL || level == LogLevel.WARN)
                 Console.Error.WriteLine(level + " " + logger + ": " + text);
         }
 

@@ -37,16 +37,18 @@ namespace Mille.Tests
             Assert.Equal("RSSMRA80A01H501U", MilleUtils.GetValue(veneto, "InvioPrescrittoRichiesta/CodiceAssNoCript"));
             Assert.Equal("TITOLARE00000000", MilleUtils.GetValue(veneto, "InvioPrescrittoRichiesta/CfMedico1"));
             Assert.Equal("FIRMATARIO000000", MilleUtils.GetValue(veneto, "InvioPrescrittoRichiesta/CfMedico2"));
+            Assert.Equal("1200A0000001", MilleUtils.GetValue(veneto, "InvioPrescrittoRichiesta/Nre"));
 
             var apss = Doc(AsyncRed("APSS", MwPrescriptionPre(), new Dictionary<string, string> { { "PrelievoDomiciliare", "SI" } }));
             Assert.Equal("si", MilleUtils.GetValue(apss, "RicettaDemat/PrelievoDomiciliare"));
+            Assert.Equal("1200A0000001", MilleUtils.GetValue(apss, "RicettaDemat/Nre"));
             Assert.Equal(2, MilleUtils.GetOccurrences(apss, "RicettaDemat/ElencoPrescrizioni/Prescrizione"));
             Assert.Empty(log);
 
             Assert.Equal(string.Empty, AsyncRed("TOSCANA", MwPrescriptionPre()));
-            Assert.Equal("ERROR|problemi nel recupero dati ricetta rossa: progetto TOSCANA non gestito", log[0]);
+            Assert.Equal(LogLevel.Error + "|problemi nel recupero dati ricetta rossa: progetto TOSCANA non gestito", log[0]);
             Assert.Equal(string.Empty, AsyncRed("VENETO", "<Publ_Impegnativa><rotta>"));
-            Assert.StartsWith("ERROR|fallita modify xml mw prescription", log[1]);
+            Assert.StartsWith(LogLevel.Error + "|fallita modify xml mw prescription", log[1]);
         }
 
         [Fact]
@@ -57,7 +59,7 @@ namespace Mille.Tests
             var apss = Doc(DEMAT_BASE.APSS_GetXmlExternalPrescription(post, MilleUtils.GetXsl("MW_PUBL_IMPEGNATIVA_to_DEMAT_APSS"), new Dictionary<string, string>(), Log));
             Assert.Equal(string.Empty, MilleUtils.GetValue(apss, "RicettaDemat/PrelievoDomiciliare"));
             Assert.Equal(string.Empty, DEMAT_BASE.APSS_GetXmlExternalPrescription("non xml", MilleUtils.GetXsl("MW_PUBL_IMPEGNATIVA_to_DEMAT_APSS"), new Dictionary<string, string> { { "PrelievoDomiciliare", "SI" } }, Log));
-            Assert.StartsWith("ERROR|eccezione:", Assert.Single(log));
+            Assert.StartsWith(LogLevel.Error + "|eccezione:", Assert.Single(log));
 
             var files = new List<string>();
             var cert = new X509Certificate2(Eu.Teltaza.MilleCommons.Resources.Properties.Resources.fse);

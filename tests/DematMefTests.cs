@@ -115,6 +115,7 @@ namespace Mille.Tests
             var wrongPin = Main(BeansTests.NewPrescription(), credentials: new Credentials { Username = "MEDICO1", Password = "Password1", Pincode = "0000" });
             Assert.Equal(ServerResponseStatusType.REJECTED, wrongPin.ServerResponseStatusType);
             Assert.Equal(AsyncQueueManagementChoiceType.Option_Rejection, wrongPin.SuspensionChoiceType);
+            Assert.Contains("rifiutato l'impegnativa, relativa all'assistito Mario ROSSI contenente:", wrongPin.Info);
         }
 
         [Fact]

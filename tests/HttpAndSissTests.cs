@@ -22,20 +22,21 @@ namespace Mille.Tests
         public void BReq_GetAndPostForms()
         {
             var breq = new BReq();
-            // HttpGet leaves its response open: each GET goes to a server of its own
-            using (var server = new Server(Server.FreePort(), Echo))
-                Assert.Equal("GET|||", breq.HttpGet(server.Url));
-            using (var server = new Server(Server.FreePort(), Echo))
-                Assert.Equal("GET|||", breq.HttpGet(server.Url, 5000));
             using (var server = new Server(Server.FreePort(), Echo))
             {
+                // more GETs than the two connections a server gets: each one releases its response
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal("GET|||", breq.HttpGet(server.Url));
+                    Assert.Equal("GET|||", breq.HttpGet(server.Url, 5000));
+                }
+                Assert.Equal("POST|text/plain||p", breq.WebApiCall("http://127.0.0.1", new Uri(server.Url).Port, "/m", "p", "text/plain"));
 
                 string wrapped = "<?xml version=\"1.0\" encoding=\"utf-8\"?><valore>a&lt;b</valore>";
                 Assert.Equal("POST|text/xml|Basic eA==|" + wrapped, breq.HttpPost(server.Url, "a<b", auth: "Basic eA=="));
                 Assert.StartsWith("POST|text/xml; charset=utf-8||" + wrapped, breq.HttpPostImproved(server.Url, "a<b"));
                 Assert.Equal("POST|application/json; charset=utf-8|Basic eA==|{}", breq.HttpPostWithClient(server.Url, "{}", "application/json", "Basic eA=="));
                 Assert.Equal("POST|text/xml||<x/>", BReq.WebApiCallFast(server.Url, "<x/>", 5000));
-                Assert.Equal("POST|text/plain||p", breq.WebApiCall("http://127.0.0.1", new Uri(server.Url).Port, "/m", "p", "text/plain"));
 
                 Assert.Equal("Utente non autorizzato: Unauthorized", Assert.Throws<Exception>(() => breq.HttpPost(server.Url + "denied", "x")).Message);
                 Assert.Equal("Utente non autorizzato: Unauthorized", Assert.Throws<Exception>(() => breq.HttpPostImproved(server.Url + "denied", "x")).Message);
@@ -51,14 +52,22 @@ namespace Mille.Tests
             {
                 var answer = new SissResponse(SissRequest.SendData("<ICCE.inviaRicetta><codiceFiscaleAssistito>RSSMRA80A01H501U</codiceFiscaleAssistito><progressivoPrescrizione>7</progressivoPrescrizione><prestazione><quantita>1</quantita></prestazione></ICCE.inviaRicetta>"), "ICCE");
                 Assert.Equal(sissPrescriptionType.Promemoria, answer.PrescriptionType());
-                Assert.StartsWith("0300A", answer.numeroRicettaElettronica);
+                Assert.Matches("^0300A[0-9]{10}$", answer.numeroRicettaElettronica);
+                string Cancel(string nre) => new SissResponse(SissRequest.SendData("<ICCE.annullaRicetta><numeroRicettaElettronica>" + nre + "</numeroRicettaElettronica></ICCE.annullaRicetta>"), "ICCE").GetMessage;
+                Assert.Null(Cancel(answer.numeroRicettaElettronica));
+                Assert.Equal("E013 Ricetta " + answer.numeroRicettaElettronica + " già annullata", Cancel(answer.numeroRicettaElettronica));
+                Assert.Equal("E010 Ricetta 0300A9999999999 inesistente", Cancel("0300A9999999999"));
+                SissResponse Reminder(string cf) => new SissResponse(SissRequest.SendData("<ICCE.recuperaPromemoria><numeroRicettaElettronica>" + answer.numeroRicettaElettronica + "</numeroRicettaElettronica><codiceFiscaleAssistito>" + cf + "</codiceFiscaleAssistito></ICCE.recuperaPromemoria>"), "ICCE");
+                Assert.NotEmpty(Reminder("RSSMRA80A01H501U").promemoriaRE);
+                Assert.Equal(sissPrescriptionType.Errore, Reminder("VRDGPP70A01H501X").PrescriptionType());
 
                 var refused = new SissResponse(SissRequest.SendData("<ICCE.inviaRicetta><codiceFiscaleAssistito>X</codiceFiscaleAssistito></ICCE.inviaRicetta>"), "ICCE");
                 Assert.Equal(sissPrescriptionType.Errore, refused.PrescriptionType());
                 Assert.Equal("E001 Codice fiscale assistito non valido", refused.GetMessage);
 
-                var white = new SissResponseBianche(SissRequest.SendData("<ICCE.inviaRicettaBianca><codiceFiscaleAssistito>RSSMRA80A01H501U</codiceFiscaleAssistito><prestazione><quantita>1</quantita></prestazione></ICCE.inviaRicettaBianca>"), "ICCE");
-                Assert.Equal(sissPrescriptionType.Promemoria, white.PrescriptionType());
+                var white = new SissResponseBianche(SissRequest.SendData("<ICCE.inviaRicettaBianca><codiceFiscaleAssistito>RSSMRA80A01H501U</codiceFiscaleAssistito><prestazione/><prestazione/></ICCE.inviaRicettaBianca>"), "ICCE");
+                Assert.Equal(sissPrescriptionType.PromemoriaConWarning, white.PrescriptionType());
+                Assert.Equal(2, white.GetMessage.Split('\n').Length);
                 Assert.StartsWith("1900B", white.nrbe);
             }
         }
@@ -123,9 +132,9 @@ namespace Mille.Tests
             helper.LogResponse("<res/>", "InvioPrescritto", ".json");
             helper.LogFile("testo", "pds.xml", true);
 
-            Assert.Equal("Error|Invio|errore", lines[0]);
-            Assert.StartsWith("Debug|", lines[1]);
-            Assert.NotEqual("Debug||debug", lines[1]);
+            Assert.Equal(LogLevel.Error + "|Invio|errore", lines[0]);
+            Assert.StartsWith(LogLevel.Debug + "|", lines[1]);
+            Assert.NotEqual(LogLevel.Debug + "||debug", lines[1]);
             Assert.Equal(new[] { "_InvioPrescritto_request_.xml|False|<req/>", "_InvioPrescritto_response_.json|False|<res/>", "pds.xml|True|testo" }, files);
         }
 

@@ -92,7 +92,7 @@ namespace Mille.Tests
 
             var unreachable = Assert.Throws<MefException>(() => handler.GetPatientList(Titolare, Medico1, null, 0, "http://127.0.0.1:" + Server.FreePort() + "/"));
             Assert.Equal(MefErrorType.Unknown, unreachable.ErrorType);
-            Assert.Contains(log, l => l.StartsWith("Error|"));
+            Assert.Contains(log, l => l.StartsWith(LogLevel.Error + "|"));
         }
 
         [Fact]

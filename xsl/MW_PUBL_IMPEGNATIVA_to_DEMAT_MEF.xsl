@@ -13,7 +13,7 @@
     <xsl:variable name="assistito" select="$root/NSP_DETAGGI/ASSISTITO"/>
     <xsl:variable name="inviante" select="$root/Intestazione/MEDICO_INVIANTE/MMG"/>
     <xsl:variable name="intestatario" select="$root/Intestazione/MEDICO_INTESTATARIO/MMG"/>
-    <Nre/>
+    <Nre><xsl:value-of select="$impegnativa/demat_iup"/></Nre>
     <CodiceAutenticazione/>
     <CfMedico1><xsl:value-of select="$intestatario/PERSONA/codice_fiscale"/></CfMedico1>
     <CfMedico2>

@@ -71,9 +71,18 @@ namespace Eu.Teltaza.MilleCommons.Beans
         /// <summary> Choice to do not print, no special behavior </summary>
         DO_NOT_PRINT, //7
         /// <summary> Choice to do redemption of the prescription in offline mode, and you don't wait for a reply and no number is assigned, you will need to synchronize it later </summary>
-        DO_RED_WITHOUT_SEND //8
-        ,
-        /// <summary> //9..14 Scelte dell'utente sulla risposta del server </summary>
-        None, Send_Prescription, Print_Red, Don_t_Send_Prescription, Don_t_Send_Prescription_AND_Just_Print_It, Don_t_Send_Prescription_BUT_Suspend_It
+        DO_RED_WITHOUT_SEND, //8
+        /// <summary> Nessuna scelta dell'utente </summary>
+        None, //9
+        /// <summary> Scelta di inviare la prescrizione </summary>
+        Send_Prescription, //10
+        /// <summary> Scelta di stampare la rossa </summary>
+        Print_Red, //11
+        /// <summary> Scelta di non inviare la prescrizione </summary>
+        Don_t_Send_Prescription, //12
+        /// <summary> Scelta di non inviare la prescrizione e solo stamparla </summary>
+        Don_t_Send_Prescription_AND_Just_Print_It, //13
+        /// <summary> Scelta di non inviare la prescrizione ma sospenderla </summary>
+        Don_t_Send_Prescription_BUT_Suspend_It //14
     }
 }

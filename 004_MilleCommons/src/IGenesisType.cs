@@ -36,11 +36,30 @@ namespace Eu.Teltaza.MilleCommons.Beans
         DEMAT_CANCELLATION_FAILED,
 
         /// <summary> //9 Errore nel tentativo di chiamataV4_doDematerializzaRicetta nel genesisPO (Solo per DEMAT) e SOLO per versione 4  </summary>
-        EXCEPTION_ON_DO_DEMAT_PRESCRIPTION
-        ,
+        EXCEPTION_ON_DO_DEMAT_PRESCRIPTION,
 
-        /// <summary> //10..17 Cause della sospensione asincrona e della rossa </summary>
-        AsyncConnectionError, AsyncMwPrescription, AsyncPrescriptionRejectionForceToRed, AsyncTimeoutError,
-        HandleToDoRedPrescription, RedNotAllowed, RedSuspensionFoundIup, SyncRedDevice
+        /// <summary> //10 Sospensione asincrona per errore di connessione </summary>
+        AsyncConnectionError,
+
+        /// <summary> //11 Sospensione asincrona della prescrizione MW </summary>
+        AsyncMwPrescription,
+
+        /// <summary> //12 Sospensione asincrona per rifiuto, con rossa forzata </summary>
+        AsyncPrescriptionRejectionForceToRed,
+
+        /// <summary> //13 Sospensione asincrona per timeout </summary>
+        AsyncTimeoutError,
+
+        /// <summary> //14 Prescrizione da stampare rossa </summary>
+        HandleToDoRedPrescription,
+
+        /// <summary> //15 Rossa non ammessa </summary>
+        RedNotAllowed,
+
+        /// <summary> //16 Rossa per sospensione con IUP trovato </summary>
+        RedSuspensionFoundIup,
+
+        /// <summary> //17 Rossa sincrona dal dispositivo </summary>
+        SyncRedDevice
     }
 }

@@ -21,10 +21,24 @@ namespace Eu.Teltaza.MilleCommons.Beans
         FATAL,
 
         /// <summary> //5 </summary>
-        OFF
-        ,
+        OFF,
 
-        /// <summary> //6..11 Same levels in the other naming </summary>
-        Debug, Info, Warn, Error, Fatal, Information
+        /// <summary> //0 </summary>
+        Debug = DEBUG,
+
+        /// <summary> //1 </summary>
+        Info = INFO,
+
+        /// <summary> //2 </summary>
+        Warn = WARN,
+
+        /// <summary> //3 </summary>
+        Error = ERROR,
+
+        /// <summary> //4 </summary>
+        Fatal = FATAL,
+
+        /// <summary> //1 </summary>
+        Information = INFO
     }
 }

@@ -9,8 +9,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
         Info,
 
         /// <summary> //1 Error message for warning generic, syntax or unrecognized command errors </summary>
-        Error
-        ,
+        Error,
 
         /// <summary> //2 Warning message </summary>
         Warning,

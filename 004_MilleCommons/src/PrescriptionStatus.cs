@@ -17,8 +17,8 @@ namespace Eu.Teltaza.MilleCommons.Beans
         W, // 6
         O, // 7
         U, // 8
-        L  // 9        
-        ,Sent, // 10 inviata
+        L, // 9
+        Sent, // 10 inviata
         Printed, // 11 stampata rossa
         Deleted, // 12 cancellata
         Suspended // 13 sospesa

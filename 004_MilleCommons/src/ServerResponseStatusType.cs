@@ -27,16 +27,20 @@ namespace Eu.Teltaza.MilleCommons.Beans
         REJECTED_WITH_QUESTION, //6
 
         /// <summary> Attenzione la stampa è attiva ma non abbiamo ottentuo aa, quindi deve proporre alert di cre e chiudere finestra </summary>
-        OK_DO_RED_WITHOUT_QUESTION //7
-        ,
+        OK_DO_RED_WITHOUT_QUESTION, //7
+
         /// <summary> Invio completato </summary>
         DONE, //8
+
         /// <summary> Invio completato con warning </summary>
         DONE_WARNING, //9
+
         /// <summary> Invio completato, da stampare rossa </summary>
         DONE_DO_RED, //10
+
         /// <summary> Invio rifiutato </summary>
         REJECTED, //11
+
         /// <summary> Server non raggiungibile </summary>
         QI40_SERVER_OUT //12
     }

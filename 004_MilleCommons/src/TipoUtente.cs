@@ -49,11 +49,10 @@ namespace Eu.Teltaza.MilleCommons.Beans
         /// <summary>
         /// 26: Partner.   
         /// </summary>
-        Partner = 26
-        ,
+        Partner = 26,
 
         /// <summary>
-        /// Utente di servizio del MMG.
+        /// 27: Utente di servizio del MMG.
         /// </summary>
         MMG_utenteServizio
     }

@@ -21,9 +21,11 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			wreq.KeepAlive = false;
 			wreq.Method = "GET";
 
-			System.Net.HttpWebResponse wres = (System.Net.HttpWebResponse)wreq.GetResponse();
-			System.IO.StreamReader reader = new System.IO.StreamReader(wres.GetResponseStream());
-			return reader.ReadToEnd();
+			using (System.Net.HttpWebResponse wres = (System.Net.HttpWebResponse)wreq.GetResponse())
+			using (System.IO.StreamReader reader = new System.IO.StreamReader(wres.GetResponseStream()))
+			{
+				return reader.ReadToEnd();
+			}
 		}
 
 		public string HttpGet(string url, int timeout = 60000, WebProxy proxy = null)
@@ -36,9 +38,11 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			wreq.KeepAlive = false;
 			wreq.Method = "GET";
 
-			HttpWebResponse wres = (HttpWebResponse)wreq.GetResponse();
-			System.IO.StreamReader reader = new System.IO.StreamReader(wres.GetResponseStream());
-			return reader.ReadToEnd();
+			using (HttpWebResponse wres = (HttpWebResponse)wreq.GetResponse())
+			using (System.IO.StreamReader reader = new System.IO.StreamReader(wres.GetResponseStream()))
+			{
+				return reader.ReadToEnd();
+			}
 		}
 
 		public string HttpPostImproved(string url, string post, string refer = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
@@ -363,9 +367,11 @@ namespace Eu.Teltaza.MilleCommons.Utility
 				streamWriter.WriteLine(post);
 			}
 
-			HttpWebResponse wres = (HttpWebResponse)wreq.GetResponse();
-			System.IO.StreamReader reader = new System.IO.StreamReader(wres.GetResponseStream());
-			return reader.ReadToEnd();
+			using (HttpWebResponse wres = (HttpWebResponse)wreq.GetResponse())
+			using (System.IO.StreamReader reader = new System.IO.StreamReader(wres.GetResponseStream()))
+			{
+				return reader.ReadToEnd();
+			}
 		}
 		#endregion
 

@@ -60,13 +60,32 @@ namespace Eu.Teltaza.MilleCommons.Beans
         ///            Non è possibile inoltrare la ricetta.
         ///            Modificare la ricetta ed inviarla nuovamente"
         ///           i parametri di ricetta sotto elementi di chiusura non avrebbero permesso l'invio </summary>
-        ERROR_DATA_REQUIRED //13
-        ,
-        /// <summary> //14..26 Opzioni proposte all'utente sulla risposta del server </summary>
-        WaitForUserSelection, Send_Prescription, Dont_Send_Prescription,
-        Option_Connection_Error_Print_Red, Option_Connection_Error_Do_Red_Later, Option_Connection_Error_Suspend_Prescription,
-        Option_Rejection, Option_Rejection_Force, Option_Rejection_Error_Force_To_Red,
-        Option_Rejection_Error_Force_To_Red_Do_Red_Later, Option_Rejection_Error_Force_To_Red_Print_Now_Send_Later,
-        Success_Option_Force, Success_Option_Steady
+        ERROR_DATA_REQUIRED, //13
+        /// <summary> In attesa della scelta dell'utente </summary>
+        WaitForUserSelection, //14
+        /// <summary> Invio della prescrizione </summary>
+        Send_Prescription, //15
+        /// <summary> Prescrizione non inviata </summary>
+        Dont_Send_Prescription, //16
+        /// <summary> Errore di connessione, stampa della rossa </summary>
+        Option_Connection_Error_Print_Red, //17
+        /// <summary> Errore di connessione, rossa da fare in seguito </summary>
+        Option_Connection_Error_Do_Red_Later, //18
+        /// <summary> Errore di connessione, prescrizione sospesa </summary>
+        Option_Connection_Error_Suspend_Prescription, //19
+        /// <summary> Rifiuto della prescrizione </summary>
+        Option_Rejection, //20
+        /// <summary> Rifiuto della prescrizione, invio forzabile </summary>
+        Option_Rejection_Force, //21
+        /// <summary> Rifiuto per errore, rossa forzata </summary>
+        Option_Rejection_Error_Force_To_Red, //22
+        /// <summary> Rifiuto per errore, rossa forzata da fare in seguito </summary>
+        Option_Rejection_Error_Force_To_Red_Do_Red_Later, //23
+        /// <summary> Rifiuto per errore, rossa forzata stampata ora e inviata in seguito </summary>
+        Option_Rejection_Error_Force_To_Red_Print_Now_Send_Later, //24
+        /// <summary> Successo, con opzione forzata </summary>
+        Success_Option_Force, //25
+        /// <summary> Successo, senza altre opzioni </summary>
+        Success_Option_Steady //26
     }
 }

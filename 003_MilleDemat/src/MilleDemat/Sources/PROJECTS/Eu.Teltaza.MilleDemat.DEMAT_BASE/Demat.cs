@@ -1699,9 +1699,9 @@ namespace Eu.Teltaza.MilleDemat
             {
                 var xmlDocument = new XmlDocument();
                 xmlDocument.LoadXml(xmlMwPrescription);
-                string pathPaziente = xmlDocument.DocumentElement.Name + "/Elenco_pazienti/PAZIENTE";
+                string pathPaziente = xmlDocument.DocumentElement.Name + "/NSP_DETAGGI/ASSISTITO";
 
-                patientFullName = MilleUtils.CapitalizeWords(MilleUtils.GetValue(xmlDocument, pathPaziente + "/PERSONA/nome_persona"), false) + " " + MilleUtils.GetValue(xmlDocument, pathPaziente + "/PERSONA/cognome").ToUpper();
+                patientFullName = MilleUtils.CapitalizeWords(MilleUtils.GetValue(xmlDocument, pathPaziente + "/NOMEPZ"), false) + " " + MilleUtils.GetValue(xmlDocument, pathPaziente + "/COGNOMEPZ").ToUpper();
             }
             catch (Exception ex)
             {
