@@ -18,7 +18,7 @@ namespace StandIn
         private int lastNumber;
 
         /// <summary> A number of that many digits computed from the text </summary>
-        private static string Digits(string text, int digits) =>
+        internal static string Digits(string text, int digits) =>
             (text.Aggregate(17L, (hash, c) => (hash * 31 + c) % 1000000007) % (long)System.Math.Pow(10, digits)).ToString("D" + digits);
 
         private XElement Demat(XElement user, XElement operation)

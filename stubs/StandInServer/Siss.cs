@@ -38,15 +38,16 @@ namespace StandIn
                 response.Add(new XElement("esitoNegativo", new XElement("progressivoPrescrizione", progressivo), new XElement("listaEccezioni",
                     new XElement("eccezione", new XElement("codiceEccezione", code), new XElement("descEccezione", text),
                         new XElement("nomeCampo", field), new XElement("valoreCampo", value)))));
+            bool cancellation = service.Contains("annulla");
             lock (issued)
             {
-                if (service.Contains("annulla") || service.Contains("Promemoria"))
+                if (cancellation || service.Contains("Promemoria"))
                 {
                     if (!issued.TryGetValue(number, out string patient))
                         Negative("E010", "Ricetta " + number + " inesistente", "numeroRicettaElettronica", number);
-                    else if (service.Contains("annulla") && !cancelled.Add(number))
+                    else if (cancellation && !cancelled.Add(number))
                         Negative("E013", "Ricetta " + number + " già annullata", "numeroRicettaElettronica", number);
-                    else if (service.Contains("annulla"))
+                    else if (cancellation)
                         response.Add(new XElement("rispostaRicettaAnnullata", new XElement("esitoServizio", "OK")));
                     else if (patient != cf)
                         Negative("E012", "Codice fiscale assistito non corrispondente", "codiceFiscaleAssistito", cf);
@@ -57,13 +58,13 @@ namespace StandIn
                     Negative("E001", "Codice fiscale assistito non valido", "codiceFiscaleAssistito", cf);
                 else
                 {
-                    string code = (++lastNumber).ToString("D10"), digits = Math.Abs((cf + progressivo + code).GetHashCode() % 1000000).ToString("D6");
+                    string code = (++lastNumber).ToString("D10");
                     var items = root.Elements("prestazione").ToList();
                     if (service.Contains("Bianca"))
                     {
                         issued["1900B" + code] = cf;
                         response.Add(new XElement("rispostaRicetta", new XElement("esitoServizio", "OK"), new XElement("progressivoPrescrizione", progressivo),
-                            new XElement("nrbe", "1900B" + code), new XElement("pinNrbe", digits.Substring(2))));
+                            new XElement("nrbe", "1900B" + code), new XElement("pinNrbe", MefServer.Digits(code + cf, 4))));
                     }
                     else
                     {
@@ -74,7 +75,7 @@ namespace StandIn
                         else
                         {
                             issued["0300A" + code] = cf;
-                            answerNode.Add(new XElement("numeroRicettaElettronica", "0300A" + code), new XElement("codiceAutenticazioneMEF", digits));
+                            answerNode.Add(new XElement("numeroRicettaElettronica", "0300A" + code), new XElement("codiceAutenticazioneMEF", MefServer.Digits(code + cf, 6)));
                         }
                         response.Add(answerNode);
                     }
