@@ -74,6 +74,8 @@ namespace Mille.Tests
             Assert.Contains("\"resourceType\":\"Bundle\"", json);
             Assert.Contains("\"value\":\"RSSMRA80A01H501U\"", json);
             Assert.DoesNotContain("BNCLRA85B41H501Y", json);
+            // another resource type is searched as such: no care plan is stored
+            Assert.DoesNotContain("Patient", FhirManagerClass.FhirServiceSearch(server.Url, "Hl7.Fhir.Model.CarePlan", new string[0], "token", null, 5000, (s, l, n, e) => { }, null));
 
             var logged = new List<string>();
             var error = Assert.ThrowsAny<Exception>(() => FhirManagerClass.FhirServiceSearchCore(server.Url, typeof(Patient), new[] { "nome=ROSSI" }, "token", null, 5000, (s, l, n, e) => logged.Add(n), null));

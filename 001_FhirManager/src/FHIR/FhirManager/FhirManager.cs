@@ -8,7 +8,6 @@ using System.Net;
 using System.Net.Security;
 using System.Reflection;
 using System.Text;
-using Patient = Hl7.Fhir.Model.Patient;
 
 namespace Eu.Teltaza.MilleCommons.FhirManager
 {
@@ -276,7 +275,16 @@ namespace Eu.Teltaza.MilleCommons.FhirManager
             {
                 OperationOutcome operationOutcome = null;
 
-                bundle = fhirManager.Search<Patient>(criteria, out operationOutcome);
+                object[] searchArguments = { criteria, operationOutcome };
+                try
+                {
+                    bundle = (Bundle)typeof(FhirManager).GetMethod(nameof(Search)).MakeGenericMethod(resourceType).Invoke(fhirManager, searchArguments);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    throw ex.InnerException;
+                }
+                operationOutcome = (OperationOutcome)searchArguments[1];
 
                 if (bundle == null && operationOutcome != null)
                 {

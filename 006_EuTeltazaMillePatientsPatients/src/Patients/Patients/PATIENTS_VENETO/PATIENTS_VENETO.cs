@@ -38,7 +38,7 @@ namespace Eu.Teltaza.MillePatients
         public override List<PatientFull> GetPatientList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)
         {
             string endpoint = !string.IsNullOrWhiteSpace(forcedEndpoint) ? forcedEndpoint : _Patient_Endpoint;
-            Type typeModel = typeof(Bundle);
+            Type typeModel = typeof(Patient);
             string[] requestUris = new string[2] { _Patient_Uri + titolare.CodiceFiscale, _Patient_Param_IstanceOf_Definition };
             timeout = timeout != 0 ? timeout : 30000;
             Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeModel, requestUris, tokenSAML, authCert, timeout, DelegateLogFunction, DelegateLogFileFunction);
@@ -75,7 +75,7 @@ namespace Eu.Teltaza.MillePatients
         {
             string endpoint = !string.IsNullOrWhiteSpace(forcedEndpoint) ? forcedEndpoint : _Patient_Endpoint;
             string[] criteria = { "identifier=" + FHIRConstants._Identifier_CodiceFiscale + "|" + patientId };
-            Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeof(Bundle), criteria, tokenSAML, authCert, timeout != 0 ? timeout : 30000, DelegateLogFunction, DelegateLogFileFunction);
+            Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeof(Patient), criteria, tokenSAML, authCert, timeout != 0 ? timeout : 30000, DelegateLogFunction, DelegateLogFileFunction);
             var patient = (Patient)response.Entry.FirstOrDefault()?.Resource;
             if (patient == null)
                 return null;
