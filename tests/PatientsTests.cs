@@ -64,7 +64,11 @@ namespace Mille.Tests
             Assert.Null(rossi.DataRevocaMMG);
             Assert.Equal(new DateTime(2025, 6, 30), patients[1].DataRevocaMMG);
 
+            // the server's certificate is checked: one with errors is refused
+            Func<bool> acceptsBadCertificate = () => System.Net.ServicePointManager.ServerCertificateValidationCallback?.Invoke(this, null, null, System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors) ?? false;
+            Assert.False(acceptsBadCertificate());
             var exemption = handler.GetExemptionList(Titolare, Medico1, null, 0, mef.Url).Single();
+            Assert.False(acceptsBadCertificate());
             Assert.Equal("E01", exemption.Codice_nazionale_esenzione);
             Assert.Equal(new DateTime(2027, 3, 31), exemption.Data_scadenza_esenzione);
             Assert.Equal("RSSMRA80A01H501U", exemption.Patient.CodiceFiscale);

@@ -179,8 +179,8 @@ namespace Eu.Teltaza.MillePatients
             elencoAssistitiIn.codRegMedIn = codiceRegione;
             elencoAssistitiIn.codAslMedIn = codiceAsl;
 
-            //necessario per aggiungere il certificato ai validatori di WSDL
-            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, serverCertificate, chain, sslPolicyErrors) => true;
+            //accetto solo un certificato del server valido
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, serverCertificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
             //abilito Protocolli TLS1.x
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
@@ -287,8 +287,8 @@ namespace Eu.Teltaza.MillePatients
                 string codiceRegione, string codiceAsl,
                 int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "")
         {
-            //necessario per aggiungere il certificato ai validatori di WSDL
-            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, serverCertificate, chain, sslPolicyErrors) => true;
+            //accetto solo un certificato del server valido
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, serverCertificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
 
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
