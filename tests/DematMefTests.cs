@@ -19,7 +19,20 @@ namespace Mille.Tests
 
         public void Dispose() => mef.Dispose();
 
-        private ResponseMetadata Main(PrescriptionData prescription, PrescriptionMetadata metadata = null, Credentials credentials = null, string url = null, bool withPatient = true)
+        /// <summary> A plug-in whose login is asked for and refused </summary>
+        private class LoginRefusedMef : DEMAT_MEF
+        {
+            protected override bool IsLoginRequested() => true;
+
+            protected override bool Login(out string notifyMessage, out string internalMessage)
+            {
+                notifyMessage = "accesso rifiutato";
+                internalMessage = "credenziali non valide";
+                return false;
+            }
+        }
+
+        private ResponseMetadata Main(PrescriptionData prescription, PrescriptionMetadata metadata = null, Credentials credentials = null, string url = null, bool withPatient = true, IDemat demat = null)
         {
             var doctor = PatientsTests.Titolare;
             url = url ?? mef.Url;
@@ -27,7 +40,7 @@ namespace Mille.Tests
             metadata.DataSetVersion = "2.1";
             metadata.OPZIONE_MEF_urltest_invio_demat = metadata.OPZIONE_MEF_urltest_invio_demat_non_ssn = metadata.OPZIONE_MEF_urltest_annulla_demat = metadata.OPZIONE_MEF_urltest_annulla_demat_non_ssn = url;
 
-            IDemat demat = new DEMAT_MEF();
+            demat = demat ?? new DEMAT_MEF();
             demat.DelegateLogFunction = (s, l, n, e) => log.Add(l + "|" + s);
             demat.DelegateLogFileFunction = (s, f, o) => { };
             demat.Init("MEF", new Dictionary<string, object> { { "utenteCorrente", doctor } });
@@ -116,6 +129,11 @@ namespace Mille.Tests
             Assert.Equal(ServerResponseStatusType.REJECTED, wrongPin.ServerResponseStatusType);
             Assert.Equal(AsyncQueueManagementChoiceType.Option_Rejection, wrongPin.SuspensionChoiceType);
             Assert.Contains("rifiutato l'impegnativa, relativa all'assistito Mario ROSSI contenente:", wrongPin.Info);
+
+            var loginRefused = Main(BeansTests.NewPrescription(), demat: new LoginRefusedMef());
+            Assert.Equal(PrescriptionStatus.Printed, loginRefused.Status);
+            Assert.StartsWith("INVIO FALLITO: accesso rifiutato.", loginRefused.Info);
+            Assert.Null(loginRefused.ReturnedNre);
         }
 
         [Fact]

@@ -369,6 +369,7 @@ namespace Eu.Teltaza.MilleDemat
                         if (!this.Login(out notifyMessage, out internalMessage))
                         {
                             DematUtils.AbortDispatch(responseMetadata, MethodBase.GetCurrentMethod().Name, notifyMessage, "problemi nella gestione login (" + internalMessage + ")");
+                            return new PrescriptionResponse(responseMetadata, this.sessionParameters);
                         }
                     }
                 }
