@@ -39,7 +39,9 @@ namespace Mille.Tests
         [Fact]
         public void GetPublImpegnativaXml_HoldsItemsAndPatientWithoutEmptyElements()
         {
-            var doc = XDocument.Parse(NewPrescription().GetPublImpegnativaXml(NewPatient()));
+            var patient = NewPatient();
+            patient.AssistitoSsn = "S";
+            var doc = XDocument.Parse(NewPrescription().GetPublImpegnativaXml(patient));
 
             Assert.Equal("Publ_Impegnativa", doc.Root.Name.LocalName);
             Assert.Equal("EMOCROMO", doc.Root.Element("Elenco_prescrizioni_accertamenti").Element("PRESCRIZIONE_ACCERTAMENTO").Element("nome_prescrizione").Value);
@@ -51,6 +53,8 @@ namespace Mille.Tests
             var assistito = doc.Root.Element("NSP_DETAGGI").Element("ASSISTITO");
             Assert.Equal("ROSSI", assistito.Element("COGNOMEPZ").Value);
             Assert.Equal("RSSMRA80A01H501U", assistito.Element("ANAGRAFICAPZ").Element("CODFISCPZ").Value);
+            Assert.Equal("M", assistito.Element("ANAGRAFICAPZ").Elements("SESSOPZ").Single().Value);
+            Assert.Equal("S", assistito.Element("ANAGRAFICAPZ").Element("ASSISTITOSSN").Value);
             Assert.Equal("19800101", assistito.Descendants("DATANASCITAPZ").Single().Value);
             Assert.DoesNotContain(doc.Descendants(), e => string.IsNullOrWhiteSpace(e.Value) && !e.HasAttributes && !e.Descendants().Any(d => d.HasAttributes));
             Assert.Null(impegnativa.Element("motivo"));
@@ -83,6 +87,9 @@ namespace Mille.Tests
             var anagrafica = XDocument.Parse(patient.GetXmlMw_Anagrafica(doctor)).Root;
             Assert.Equal("transaction_anagrafica", anagrafica.Name.LocalName);
             Assert.Equal("mw_Publ_Paziente", anagrafica.Element("header").Element("Xmlns").Value);
+
+            patient.IdAnagraficoDiProgetto = null;
+            Assert.Equal(string.Empty, XDocument.Parse(patient.GetXmlMw_Anagrafica(doctor)).Root.Element("body").Element("paziente").Element("anagraficobambino").Element("codice_anagra").Value);
         }
 
         [Fact]
@@ -112,6 +119,8 @@ namespace Mille.Tests
             Assert.Equal("ABC", "414243".HexToString());
             Assert.Equal("è", "C3A8".esa2string());
             Assert.Equal("2.16.840.1.113883.2.9.4.3.2", OID_Organization.MEF.GetOid());
+            Assert.Equal(new DateTime(2025, 6, 30), "2025-06-30".StringToDate());
+            Assert.Null("non una data".StringToDate());
         }
 
         [Fact]
@@ -125,6 +134,10 @@ namespace Mille.Tests
             Assert.Null(empty.ResponseMetadata.RegionalParameters);
             var full = new PrescriptionResponse(new ResponseMetadata { RegionalParameters = new Dictionary<string, string> { { "Nre", "1" } } }, null);
             Assert.Single(full.ResponseMetadata.RegionalParameters);
+
+            var readOnly = new ReadOnlyMetadata(new PrescriptionMetadata { OPZIONE_CAMPANIA_urltest_visua_demat = "http://campania/visua", OPZIONE_MEF_urltest_visua_demat = "http://mef/visua" });
+            Assert.Equal("http://campania/visua", readOnly.OPZIONE_CAMPANIA_urltest_visua_demat);
+            Assert.Equal("http://mef/visua", readOnly.OPZIONE_MEF_urltest_visua_demat);
         }
 
         [Fact]
@@ -161,6 +174,7 @@ namespace Mille.Tests
             Assert.False(LogCommon.IsRequestOrResponseFilename("pds_mw_prescription_pre.xml"));
             Assert.Equal("MEF(_InvioPrescritto_response_.xml", LogCommon.GetProjectFilename("MEF", LogCommon.GetResponseFilename("InvioPrescritto", ".xml")));
             Assert.Equal("InvioPrescritto", LogCommon.GetServiceFromFilename(request));
+            Assert.Equal("Invio_Prescritto", LogCommon.GetServiceFromFilename(LogCommon.GetResponseFilename("Invio_Prescritto", ".xml")));
 
             var contractRequest = Eu.Teltaza.MilleCommons.Contract.LogCommon.GetRequestFilename("Invio/Prescritto", ".xml");
             Assert.Equal("request/Invio_Prescritto_request.xml", contractRequest);

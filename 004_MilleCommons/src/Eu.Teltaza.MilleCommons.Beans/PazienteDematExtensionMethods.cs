@@ -113,8 +113,8 @@ namespace Eu.Teltaza.MilleCommons.Beans
                                          new XElement("prov", e.AslAssistenza?.Provincia),
                                          new XElement("distretto", e.AslAssistenza?.Distretto))),
                                     new XElement("anagraficobambino",
-                                            new XElement("codice_provenienza", e.IdAnagraficoDiProgetto.Value.Key),
-                                            new XElement("codice_anagra", e.IdAnagraficoDiProgetto.Value.Value)
+                                            new XElement("codice_provenienza", e.IdAnagraficoDiProgetto?.Key),
+                                            new XElement("codice_anagra", e.IdAnagraficoDiProgetto?.Value)
                                     )))));
 
             return res.ToString();

@@ -132,8 +132,7 @@ namespace Eu.Teltaza.MilleCommons.Beans.Beans
 
         public static DateTime? StringToDate(this string dateTimeString)
         {
-            DateTime.TryParse(dateTimeString, out DateTime dateTime);
-            return dateTime;
+            return DateTime.TryParse(dateTimeString, out DateTime dateTime) ? dateTime : (DateTime?)null;
         }
 
         /// <summary>

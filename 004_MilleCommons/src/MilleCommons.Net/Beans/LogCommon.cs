@@ -38,7 +38,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
         public static string GetServiceFromFilename(string relFileName)
         {
-            var match = Regex.Match(relFileName, @"^(?:\d+\()?_(\w+?)_");
+            var match = Regex.Match(relFileName, @"^(?:\d+\()?_(\w+)_(?:request|response)_");
             return match.Groups[1].Value;
         }
     }

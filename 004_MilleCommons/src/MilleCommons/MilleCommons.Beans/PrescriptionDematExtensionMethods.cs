@@ -98,7 +98,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
                                 ),
                                 new XElement(
                                     "TEAM",
-                                    new XElement("numero_tessera", pazienteDemat.CodiceNazioneTessera),
+                                    new XElement("numero_tessera", pazienteDemat.CodiceTesseraSanitaria),
                                     new XElement("data_scadenza", pazienteDemat.ScadenzaTesseraSantiaria),
                                     new XElement("codice_nazione", pazienteDemat.CodiceNazioneTessera),
                                     new XElement("codice_identificativo_istituzione", pazienteDemat.IdentificativoIstituzioneTessera),
@@ -169,7 +169,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
                         DeserializeNode(esenzione.FirstOrDefault(), impegnativaDemat.Esenzione);
                     }
 
-                    IEnumerable<XElement> accertamenti = document.Descendants("PRESCRIZIONE_ACCERTAMENTO").Concat(document.Descendants("PRESCRIZIONE_VARIA"));
+                    IEnumerable<XElement> accertamenti = document.Descendants("PRESCRIZIONE_ACCERTAMENTO").Concat(document.Descendants("PRESCRIZIONE_VARIA")).Where(node => IsInImpegnativa(node, impegnativaNode));
                     if (accertamenti.Any())
                     {
                         impegnativaDemat.Accertamenti = new List<AccertamentoDemat>();
@@ -214,7 +214,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
                         }
                     }
 
-                    IEnumerable<XElement> farmaci = document.Descendants("PRESCRIZIONE_FARMACO");
+                    IEnumerable<XElement> farmaci = document.Descendants("PRESCRIZIONE_FARMACO").Where(node => IsInImpegnativa(node, impegnativaNode));
                     if (farmaci.Any())
                     {
                         impegnativaDemat.Farmaci = new List<FarmacoDemat>();
@@ -288,6 +288,14 @@ namespace Eu.Teltaza.MilleCommons.Beans
             {
                 throw e;
             }
+        }
+
+        /// <summary>
+        /// Prescrizione richiamata da una riga (io_id_prescrizione) dell'impegnativa
+        /// </summary>
+        private static Boolean IsInImpegnativa(XElement prescrizioneNode, XElement impegnativaNode)
+        {
+            return impegnativaNode.Descendants().Any(riga => (String)riga.Attribute("io_id_prescrizione") == (String)prescrizioneNode.Attribute("io_id_prescrizione"));
         }
 
         private static void DeserializeNode(XElement xmlNode, Object objNode)

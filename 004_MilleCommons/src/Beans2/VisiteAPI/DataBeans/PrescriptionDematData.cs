@@ -99,7 +99,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
                     new XElement("ANAGRAFICAPZ",
                     new XElement("CODFISCPZ", pazienteDemat.CodiceFiscale),
                     new XElement("INDINPUTASSACC", pazienteDemat.CodiceSanitario),
-                    new XElement("SESSOPZ", pazienteDemat.AssistitoSsn),
+                    new XElement("ASSISTITOSSN", pazienteDemat.AssistitoSsn),
                     new XElement("PERSFISPZ", pazienteDemat.Titolo),
                     new XElement("SESSOPZ", pazienteDemat.Sesso == Sesso.Maschio ? "M" : "F"),
                     new XElement("EMAILPERSONALE", pazienteDemat.Email),

@@ -25,10 +25,12 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
         public string OPZIONE_CAMPANIA_urltest_invio_demat_nssn { get; set; }
         public string OPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn { get; set; }
+        public string OPZIONE_CAMPANIA_urltest_visua_demat { get; set; }
         public string OPZIONE_MEF_urltest_invio_demat { get; set; }
         public string OPZIONE_MEF_urltest_invio_demat_non_ssn {get; set; }
         public string OPZIONE_MEF_urltest_annulla_demat { get; set; }
         public string OPZIONE_MEF_urltest_annulla_demat_non_ssn { get; set; }
+        public string OPZIONE_MEF_urltest_visua_demat { get; set; }
         public string OPZIONE_demat_versione_promemoria { get; set; }
         public string OPZIONE_demat_nonssn_timeout { get; set; }
         public string OPZIONE_firmatario_ha_suoi_nre { get; set; }

@@ -77,10 +77,12 @@ namespace Eu.Teltaza.MilleCommons.Beans
             this.readOnlyImpegnativaRowId = prescriptionMetadata.PrescriptionRowId;
             this.readOnlyOPZIONE_CAMPANIA_urltest_invio_demat_nssn = prescriptionMetadata.OPZIONE_CAMPANIA_urltest_invio_demat_nssn;
             this.readOnlyOPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn = prescriptionMetadata.OPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn;
+            this.readOnlyOPZIONE_CAMPANIA_urltest_visua_demat = prescriptionMetadata.OPZIONE_CAMPANIA_urltest_visua_demat;
             this.readOnlyOPZIONE_MEF_urltest_invio_demat = prescriptionMetadata.OPZIONE_MEF_urltest_invio_demat;
             this.readOnlyOPZIONE_MEF_urltest_invio_demat_non_ssn = prescriptionMetadata.OPZIONE_MEF_urltest_invio_demat_non_ssn;
             this.readOnlyOPZIONE_MEF_urltest_annulla_demat = prescriptionMetadata.OPZIONE_MEF_urltest_annulla_demat;
             this.readOnlyOPZIONE_MEF_urltest_annulla_demat_non_ssn = prescriptionMetadata.OPZIONE_MEF_urltest_annulla_demat_non_ssn;
+            this.readOnlyOPZIONE_MEF_urltest_visua_demat = prescriptionMetadata.OPZIONE_MEF_urltest_visua_demat;
             this.readOnlyOPZIONE_demat_versione_promemoria = prescriptionMetadata.OPZIONE_demat_versione_promemoria;
             this.readOnlyOPZIONE_demat_nonssn_timeout = prescriptionMetadata.OPZIONE_demat_nonssn_timeout;
             this.readOnlyOPZIONE_firmatario_ha_suoi_nre = prescriptionMetadata.OPZIONE_firmatario_ha_suoi_nre;
