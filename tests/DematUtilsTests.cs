@@ -33,6 +33,9 @@ namespace Mille.Tests
             Assert.Equal(PrescriptionStatus.Deleted, deleted.Status);
             Assert.Equal("ANNULLATA DALL'UTENTE", deleted.Note);
             Assert.StartsWith("annullata dall'utente", deleted.Info);
+            var deletedWithoutMessage = new ResponseMetadata();
+            DematUtils.DeleteDispatch(deletedWithoutMessage, "Delete", "annullata", null);
+            Assert.Equal(PrescriptionStatus.Deleted, deletedWithoutMessage.Status);
 
             var warned = new ResponseMetadata { Status = PrescriptionStatus.Sent, Info = "prima" + Environment.NewLine };
             DematUtils.WarningDispatch(warned, "Warn", "avviso", "con avvisi");

@@ -72,7 +72,7 @@ namespace Eu.Teltaza.MilleDemat.Utility
             if (!string.IsNullOrEmpty(internalMessage))
                 Log(internalMessage, LogLevel.Information, functionName);
 
-            responseMetadata.Note = internalMessage.ToUpper();
+            responseMetadata.Note = internalMessage?.ToUpper();
 
             UpdateRow(responseMetadata, PrescriptionStatus.Deleted, internalMessage, responseMetadata.DataSetVersion, notifyType, notifyFinalMsg);
         }
