@@ -58,6 +58,14 @@ namespace Mille.Tests
             var result = TopMostMessageBox.Show("Credenziali scadute", "Avviso", MessageBoxButtons.OK, "Non mostrare più", false, out bool isChecked);
             Assert.Equal(DialogResult.OK, result);
             Assert.True(isChecked);
+
+            // two threads at once: each dialog gets its own answer
+            Answer("Primo", form => Click(form, "Sì"));
+            Answer("Secondo", form => Click(form, "No"));
+            var first = System.Threading.Tasks.Task.Run(() => TopMostMessageBox.Show("Uno", "Primo", MessageBoxButtons.YesNo, "Ricorda", false, out bool _));
+            var second = System.Threading.Tasks.Task.Run(() => TopMostMessageBox.Show("Due", "Secondo", MessageBoxButtons.YesNo, "Ricorda", false, out bool _));
+            Assert.True(System.Threading.Tasks.Task.WaitAll(new System.Threading.Tasks.Task[] { first, second }, 20000));
+            Assert.Equal(new[] { DialogResult.Yes, DialogResult.No }, new[] { first.Result, second.Result });
         }
 
         [Fact]
@@ -68,6 +76,12 @@ namespace Mille.Tests
                 out int selected, out bool isChecked, string.Empty, 400, true);
             Assert.Equal(1, selected);
             Assert.True(isChecked);
+
+            // typing in the text box of an option chooses that option
+            Answer("Motivo", form => { All<TextBox>(form).First().Text = "altro"; Click(form, "Ok"); });
+            TopMostMessageBox.Show("Perché?", "Motivo", new[] { "Uno", "Due", "Tre" }, new[] { 0, 80, 80 }, out int item, out string typed);
+            Assert.Equal(1, item);
+            Assert.Equal("altro", typed);
         }
 
         [Fact]

@@ -43,6 +43,14 @@ namespace Mille.Tests
                 Assert.Equal("Utente non autorizzato: Unauthorized", Assert.Throws<Exception>(() => breq.HttpPostWithClient(server.Url + "denied", "x")).Message);
             }
             Assert.ThrowsAny<Exception>(() => BReq.WebApiCallFast("http://127.0.0.1:" + Server.FreePort(), "<x/>", 2000));
+
+            // a cookie without a domain goes to the server called
+            using (var server = new Server(Server.FreePort(), (HttpListenerRequest r, string b, out string t, out string a) => { t = "text/plain"; a = r.Headers["Cookie"]; return 200; }, "localhost"))
+            {
+                Assert.Equal("sessione=abc", breq.HttpPost(server.Url, "x", cookie: new Cookie("sessione", "abc")));
+                Assert.Equal("sessione=abc", breq.HttpPostImproved(server.Url, "x", cookie: new Cookie("sessione", "abc")));
+                Assert.Equal("sessione=abc", breq.HttpPostWithClient(server.Url, "x", cookie: new Cookie("sessione", "abc")));
+            }
         }
 
         [Fact]

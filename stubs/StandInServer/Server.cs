@@ -21,10 +21,10 @@ namespace StandIn
 
         public string Url { get; }
 
-        public Server(int port, Handler handler)
+        public Server(int port, Handler handler, string host = "127.0.0.1")
         {
             this.handler = handler;
-            Url = "http://127.0.0.1:" + port + "/";
+            Url = "http://" + host + ":" + port + "/";
             listener.Prefixes.Add(Url);
             listener.Start();
             new Thread(Loop) { IsBackground = true }.Start();

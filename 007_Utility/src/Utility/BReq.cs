@@ -59,7 +59,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 				if (cookie != null)
 				{
 					handler.CookieContainer = new CookieContainer();
-					handler.CookieContainer.Add(new Uri("http://127.0.0.1"), cookie);
+					handler.CookieContainer.Add(new Uri(url), cookie);
 				}
 				else if (cJar != null)
 				{
@@ -154,7 +154,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 					wreq.CookieContainer = new CookieContainer();
 				}
 
-				wreq.CookieContainer.Add(new Uri("http://127.0.0.1"), cookie);
+				wreq.CookieContainer.Add(new Uri(url), cookie);
 			}
 
 			if (wreq.ContentType == "text/xml")
@@ -202,7 +202,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 				if (cookie != null)
 				{
 					handler.CookieContainer = new CookieContainer();
-					handler.CookieContainer.Add(new Uri("http://127.0.0.1"), cookie);
+					handler.CookieContainer.Add(new Uri(url), cookie);
 				}
 				else if (cJar != null)
 				{

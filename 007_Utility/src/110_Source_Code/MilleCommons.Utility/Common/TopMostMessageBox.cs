@@ -188,9 +188,12 @@ namespace Eu.Teltaza.MilleCommons.Utility
                 }
             });
 
-            thread.SetApartmentState(System.Threading.ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            lock (locker)
+            {
+                thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                thread.Start();
+                thread.Join();
+            }
 
             isChecked = is_Checked;
             return topMostMessageBoxResult;
@@ -312,9 +315,12 @@ namespace Eu.Teltaza.MilleCommons.Utility
                 }
             });
 
-            thread.SetApartmentState(System.Threading.ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            lock (locker)
+            {
+                thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                thread.Start();
+                thread.Join();
+            }
 
             return topMostMessageBoxResult;
         }
@@ -803,9 +809,12 @@ namespace Eu.Teltaza.MilleCommons.Utility
                 }
             });
 
-            thread.SetApartmentState(System.Threading.ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            lock (locker)
+            {
+                thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                thread.Start();
+                thread.Join();
+            }
 
             selectedItemIndex = _selectedRadioOptionIndex;
             selectedItemTypedText = _selectedRadioOptionText;
@@ -935,9 +944,12 @@ namespace Eu.Teltaza.MilleCommons.Utility
                 }
             });
 
-            thread.SetApartmentState(System.Threading.ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            lock (locker)
+            {
+                thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                thread.Start();
+                thread.Join();
+            }
 
             return topMostMessageBoxResult;
         }
@@ -1230,7 +1242,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
         private static void textBoxArray_TextChanged(object sender, EventArgs e)
         {
-            RadioButton radioButtonLinked = (sender as Control).Parent.Controls.OfType<RadioButton>().LastOrDefault();
+            RadioButton radioButtonLinked = (sender as Control).Parent.Controls.OfType<RadioButton>().LastOrDefault(radioButton => radioButton.Top == (sender as Control).Top);
             radioButtonLinked.Checked = true;
         }
 
