@@ -27,31 +27,31 @@ namespace Eu.Teltaza.MilleCommons.Beans
         /// della prescrizione secondo lo schema PUBL_IMPEGNATIVA
         /// Questo metodo utilizza un trasformatore XSL per preparare l'XML secondo lo schema PUBL_IMPEGNATIVA.
         /// </summary>
-        /// <param name="prescriptiontData"></param>
+        /// <param name="prescriptionData"></param>
         /// <param name="pazienteDemat"></param>
         /// <returns></returns>
-        public static string GetPublImpegnativaXml(this PrescriptionData prescriptiontData, Patient pazienteDemat )
+        public static string GetPublImpegnativaXml(this PrescriptionData prescriptionData, Patient pazienteDemat )
         {
-            var inputPrescriptiontDataXmlDoc = new XDocument();
+            var inputPrescriptionDataXmlDoc = new XDocument();
 
             string result = string.Empty;
-            if (prescriptiontData == null) return string.Empty;
+            if (prescriptionData == null) return string.Empty;
 
             try
             {
                 string xmlPrescriptionData = string.Empty;
 
                 // Serializza la prescrizione
-                XmlSerializer srlzr = new XmlSerializer(typeof(PrescriptionData));
+                XmlSerializer serializer = new XmlSerializer(typeof(PrescriptionData));
                 using (var textWriter = new StringWriter())
                 {
                     using (var xmlWriter = new XmlTextWriter(textWriter) { Formatting = Formatting.Indented })
                     {
-                        srlzr.Serialize(xmlWriter, prescriptiontData);
+                        serializer.Serialize(xmlWriter, prescriptionData);
                         xmlPrescriptionData = textWriter.ToString();
                     }
                 }
-                inputPrescriptiontDataXmlDoc = XDocument.Parse(xmlPrescriptionData);
+                inputPrescriptionDataXmlDoc = XDocument.Parse(xmlPrescriptionData);
             }
             catch (Exception ex)
             {
@@ -68,14 +68,13 @@ namespace Eu.Teltaza.MilleCommons.Beans
                     new XmlWriterSettings { OmitXmlDeclaration = false };
                 using (var outxml = XmlWriter.Create(sbPublImpegnativaDemat12, settingsDemat12))
                 {
-                    Type type = typeof(MW_PUBL_IMPEGNATIVA_OBJ_to_XML);
-                    xslTransformDemat12.Load(type);
-                    xslTransformDemat12.Transform(inputPrescriptiontDataXmlDoc.CreateReader(), outxml);
+                    xslTransformDemat12.Load(typeof(MW_PUBL_IMPEGNATIVA_OBJ_to_XML));
+                    xslTransformDemat12.Transform(inputPrescriptionDataXmlDoc.CreateReader(), outxml);
                     outxml.Close();
                     outxml.Flush();
                 }
 
-                inputPrescriptiontDataXmlDoc = XDocument.Parse(sbPublImpegnativaDemat12.ToString());
+                inputPrescriptionDataXmlDoc = XDocument.Parse(sbPublImpegnativaDemat12.ToString());
 
             }
             catch (Exception ex)
@@ -85,8 +84,8 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
             try
             {
-                inputPrescriptiontDataXmlDoc.Declaration = new XDeclaration("1.0", "UTF-8", "yes");
-                XElement rootPrescrizioneData = inputPrescriptiontDataXmlDoc.Root.Descendants("DATI").First();
+                inputPrescriptionDataXmlDoc.Declaration = new XDeclaration("1.0", "UTF-8", "yes");
+                XElement rootPrescrizioneData = inputPrescriptionDataXmlDoc.Root.Descendants("DATI").First();
 
                 #region Composizione XML associa aggiuntivi
                 rootPrescrizioneData.AddAfterSelf(
@@ -164,7 +163,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
             // Rimozione elementi vuoti
             try
             {
-                inputPrescriptiontDataXmlDoc.Descendants()
+                inputPrescriptionDataXmlDoc.Descendants()
                         .Where(e => (e.IsEmpty || string.IsNullOrWhiteSpace(e.Value)) && !e.HasAttributes && e.Descendants().All(f => (f.IsEmpty || string.IsNullOrWhiteSpace(f.Value)) && !f.HasAttributes))
                         .Remove();
             }
@@ -181,7 +180,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
                 {
                     using (StreamWriter streamWriter = new StreamWriter(memoryStream, Encoding.UTF8))
                     {
-                        inputPrescriptiontDataXmlDoc.Save(streamWriter);
+                        inputPrescriptionDataXmlDoc.Save(streamWriter);
                         memoryStream.Position = 0L;
                         using (StreamReader r = new StreamReader(memoryStream, Encoding.UTF8))
                         {

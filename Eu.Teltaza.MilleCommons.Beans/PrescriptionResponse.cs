@@ -11,7 +11,6 @@ namespace Eu.Teltaza.MilleCommons.Beans
 
         public PrescriptionResponse(ResponseMetadata responseMetadata, Dictionary<string, object> sessionParameters)
         {
-            this.SessionParameters = new Dictionary<string, object>();
 
             if (responseMetadata.RegionalParameters.Count == 0)
                 responseMetadata.RegionalParameters = null;

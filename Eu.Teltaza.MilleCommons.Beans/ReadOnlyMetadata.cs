@@ -14,7 +14,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
         public string ConcessoSSN { get { return readOnlyConcessoSSN; } }
         public string StampaFacsimile { get { return readOnlyStampaFacsimile; } }
 
-        public string PrescriptionRowId { get { return readOnlyImpegnativaRowId; } }
+        public string PrescriptionRowId { get { return readOnlyPrescriptionRowId; } }
         public string OPZIONE_CAMPANIA_urltest_invio_demat_nssn { get { return readOnlyOPZIONE_CAMPANIA_urltest_invio_demat_nssn; } }
         public string OPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn { get { return readOnlyOPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn; } }
         public string OPZIONE_CAMPANIA_urltest_visua_demat { get { return readOnlyOPZIONE_CAMPANIA_urltest_visua_demat; } }
@@ -43,7 +43,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
         private readonly string readOnlyPinNrbeForCancellation;
         private readonly string readOnlyConcessoSSN;
         private readonly string readOnlyStampaFacsimile;
-        private readonly string readOnlyImpegnativaRowId;
+        private readonly string readOnlyPrescriptionRowId;
         private readonly string readOnlyOPZIONE_CAMPANIA_urltest_invio_demat_nssn;
         private readonly string readOnlyOPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn;
         private readonly string readOnlyOPZIONE_CAMPANIA_urltest_visua_demat;
@@ -74,7 +74,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
             this.readOnlyPinNrbeForCancellation = prescriptionMetadata.PinNrbeForCancellation;
             this.readOnlyConcessoSSN = prescriptionMetadata.ConcessoSSN;
             this.readOnlyStampaFacsimile = prescriptionMetadata.StampaFacsimile;
-            this.readOnlyImpegnativaRowId = prescriptionMetadata.PrescriptionRowId;
+            this.readOnlyPrescriptionRowId = prescriptionMetadata.PrescriptionRowId;
             this.readOnlyOPZIONE_CAMPANIA_urltest_invio_demat_nssn = prescriptionMetadata.OPZIONE_CAMPANIA_urltest_invio_demat_nssn;
             this.readOnlyOPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn = prescriptionMetadata.OPZIONE_CAMPANIA_urltest_annulla_demat_non_ssn;
             this.readOnlyOPZIONE_CAMPANIA_urltest_visua_demat = prescriptionMetadata.OPZIONE_CAMPANIA_urltest_visua_demat;

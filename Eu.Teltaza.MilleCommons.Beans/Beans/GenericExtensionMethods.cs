@@ -58,8 +58,7 @@ namespace Eu.Teltaza.MilleCommons.Beans.Beans
             {
                 foreach (char c in asciiString)
                 {
-                    int tmp = c;
-                    strHex += String.Format("{0:X}", Convert.ToUInt32(tmp.ToString()));
+                    strHex += String.Format("{0:X}", (int)c);
                 }
             }
             catch
