@@ -61,7 +61,6 @@ namespace Eu.Teltaza.MilleDemat.Utility
 
         public static void DeleteDispatch(ResponseMetadata responseMetadata, string functionName, string notifyMessage, string internalMessage)
         {
-            var notifyType = NotifyType.Warning;
             var notifyFinalMsg = string.Empty;
 
             if (!string.IsNullOrEmpty(notifyMessage))
@@ -74,12 +73,11 @@ namespace Eu.Teltaza.MilleDemat.Utility
 
             responseMetadata.Note = internalMessage?.ToUpper();
 
-            UpdateRow(responseMetadata, PrescriptionStatus.Deleted, internalMessage, responseMetadata.DataSetVersion, notifyType, notifyFinalMsg);
+            UpdateRow(responseMetadata, PrescriptionStatus.Deleted, internalMessage, responseMetadata.DataSetVersion, NotifyType.Warning, notifyFinalMsg);
         }
 
         public static void WarningDispatch(ResponseMetadata responseMetadata, string functionName, string notifyMessage, string internalMessage)
         {
-            var notifyType = NotifyType.Warning;
             var notifyFinalMsg = string.Empty;
 
             if (!string.IsNullOrEmpty(notifyMessage))
@@ -90,7 +88,7 @@ namespace Eu.Teltaza.MilleDemat.Utility
             if (!string.IsNullOrEmpty(internalMessage))
                 Log(internalMessage, LogLevel.Information, functionName);
 
-            UpdateRow(responseMetadata, responseMetadata.Status, internalMessage, responseMetadata.DataSetVersion, notifyType, notifyFinalMsg);
+            UpdateRow(responseMetadata, responseMetadata.Status, internalMessage, responseMetadata.DataSetVersion, NotifyType.Warning, notifyFinalMsg);
         }
 
         /// <summary>
@@ -103,17 +101,17 @@ namespace Eu.Teltaza.MilleDemat.Utility
             if (!string.IsNullOrEmpty(internalMessage))
                 Log(internalMessage, LogLevel.Error, functionName);
 
-            UpdateRow(responseMetadata, PrescriptionStatus.Printed, "STAMPATA ROSSA E NON INVIATA: " + internalMessage, "0.0", NotifyType.Info, notifyFinalMsg);
+            UpdateRow(responseMetadata, PrescriptionStatus.Printed, "STAMPATA ROSSA E NON INVIATA: " + internalMessage, DataSetVersionType.DS00, NotifyType.Info, notifyFinalMsg);
         }
 
         public static void SuspendPrescription(ResponseMetadata responseMetadata, AsyncQueueManagementChoiceType asyncQueueManagementChoiceType
-            , string suspensionGenesisType, string suspensionGenesisMessage, string msgForUser, string reasonsToForce_ForRejctedWithQuestion)
+            , string suspensionGenesisType, string suspensionGenesisMessage, string msgForUser, string reasonsToForceForRejectedWithQuestion)
         {
 
             responseMetadata.SuspensionType = suspensionGenesisType;
             responseMetadata.SuspensionMessage = suspensionGenesisMessage;
             responseMetadata.SuspensionChoiceType = asyncQueueManagementChoiceType;
-            responseMetadata.SuspensionReasonsToForcePrescription = reasonsToForce_ForRejctedWithQuestion;
+            responseMetadata.SuspensionReasonsToForcePrescription = reasonsToForceForRejectedWithQuestion;
 
             responseMetadata.Info = string.Empty;
 
@@ -157,13 +155,13 @@ namespace Eu.Teltaza.MilleDemat.Utility
         /// </summary>
         public static string SARDEGNA_GetIupForRedPrescription(iPdsSardegna SardegnaInstance, string OpzioneSardegnaCur, out string notifyMessage, out string internalMessage, LogExFunction log)
         {
-            var rowInfo = string.Empty;
+            var iup = string.Empty;
             notifyMessage = string.Empty;
             internalMessage = string.Empty;
 
             try
             {
-                rowInfo = SardegnaInstance.GetIUD(OpzioneSardegnaCur);
+                iup = SardegnaInstance.GetIUD(OpzioneSardegnaCur);
             }
             catch (Exception ex)
             {
@@ -171,7 +169,7 @@ namespace Eu.Teltaza.MilleDemat.Utility
                 internalMessage = $"Fallito recupero IUP per rossa ({ex.Message})";
             }
 
-            return rowInfo;
+            return iup;
         }
     }
 }
