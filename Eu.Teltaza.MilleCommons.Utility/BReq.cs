@@ -16,7 +16,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			System.Net.HttpWebRequest wreq = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
 			wreq.Proxy = null;
 			wreq.Timeout = 15000;
-			wreq.CookieContainer = cJar;
+			wreq.CookieContainer = cookieJar;
 			wreq.UserAgent = UserAgent;
 			wreq.KeepAlive = false;
 			wreq.Method = "GET";
@@ -33,7 +33,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			HttpWebRequest wreq = (HttpWebRequest)WebRequest.Create(url);
 			wreq.Proxy = proxy;
 			wreq.Timeout = timeout;
-			wreq.CookieContainer = cJar;
+			wreq.CookieContainer = cookieJar;
 			wreq.UserAgent = UserAgent;
 			wreq.KeepAlive = false;
 			wreq.Method = "GET";
@@ -45,7 +45,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			}
 		}
 
-		public string HttpPostImproved(string url, string post, string refer = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
+		public string HttpPostImproved(string url, string post, string contentType = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
 		{
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12 | SecurityProtocolType.Tls;
 
@@ -61,9 +61,9 @@ namespace Eu.Teltaza.MilleCommons.Utility
 					handler.CookieContainer = new CookieContainer();
 					handler.CookieContainer.Add(new Uri(url), cookie);
 				}
-				else if (cJar != null)
+				else if (cookieJar != null)
 				{
-					handler.CookieContainer = cJar;
+					handler.CookieContainer = cookieJar;
 				}
 
 				handler.MaxConnectionsPerServer = 10;
@@ -74,7 +74,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 					client.DefaultRequestHeaders.Add("User-Agent", UserAgent);
 					client.DefaultRequestHeaders.Connection.Add("close");
 
-					string content_type = string.IsNullOrEmpty(refer) ? "text/xml" : refer;
+					string content_type = string.IsNullOrEmpty(contentType) ? "text/xml" : contentType;
 					string content = post;
 					if (content_type == "text/xml")
 					{
@@ -131,13 +131,13 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			}
 		}
 
-		public string HttpPost(string url, string post, string refer = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
+		public string HttpPost(string url, string post, string contentType = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
 		{
 			HttpWebRequest wreq = (HttpWebRequest)WebRequest.Create(url);
 			wreq.Proxy = proxy;
 			wreq.Timeout = timeout; // Always use non-default timeout.
 			wreq.Method = "POST";
-			wreq.ContentType = refer == "" ? "text/xml" : refer;
+			wreq.ContentType = contentType == "" ? "text/xml" : contentType;
 			wreq.KeepAlive = false;
 			wreq.ServicePoint.Expect100Continue = false;
 
@@ -184,7 +184,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			}
 		}
 
-		public string HttpPostWithClient(string url, string post, string refer = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
+		public string HttpPostWithClient(string url, string post, string contentType = "", String auth = "", Cookie cookie = null, int timeout = 60000, WebProxy proxy = null)
 		{
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12 | SecurityProtocolType.Tls;
 
@@ -204,9 +204,9 @@ namespace Eu.Teltaza.MilleCommons.Utility
 					handler.CookieContainer = new CookieContainer();
 					handler.CookieContainer.Add(new Uri(url), cookie);
 				}
-				else if (cJar != null)
+				else if (cookieJar != null)
 				{
-					handler.CookieContainer = cJar;
+					handler.CookieContainer = cookieJar;
 				}
 
 				using (var client = new HttpClient(handler))
@@ -214,7 +214,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 					client.Timeout = TimeSpan.FromMilliseconds(timeout);
 					client.DefaultRequestHeaders.Add("User-Agent", UserAgent);
 
-					string content_type = refer == "" ? "text/xml" : refer;
+					string content_type = contentType == "" ? "text/xml" : contentType;
 					string content = post;
 					if (content_type == "text/xml")
 					{
@@ -337,7 +337,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			return string.Empty;
 		}
 
-		public string WebApiCall(string url_base, int port, string method, string post, string refer = "", string auth = "", Cookie cookie = null)
+		public string WebApiCall(string url_base, int port, string method, string post, string contentType = "", string auth = "", Cookie cookie = null)
 		{
 			string url = url_base;
 			if (port > 0) url = url + ":" + port.ToString();
@@ -346,7 +346,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			wreq.Proxy = null;
 			wreq.Timeout = 15000;
 			wreq.Method = "POST";
-			wreq.ContentType = refer == "" ? "text/xml" : refer;
+			wreq.ContentType = contentType == "" ? "text/xml" : contentType;
 			wreq.KeepAlive = false;
 			wreq.ServicePoint.Expect100Continue = false;
 			if (!String.IsNullOrEmpty(auth))
@@ -377,11 +377,11 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
 		public string UserAgent = "Mozilla/5.0 (Windows; Windows NT 6.1) AppleWebKit/534.23 (KHTML, like Gecko) Chrome/11.0.686.3 Safari/534.23";
 
-		private CookieContainer cJar;
+		private CookieContainer cookieJar;
 
 		public BReq()
 		{
-			cJar = new CookieContainer();
+			cookieJar = new CookieContainer();
 		}
 
 		~BReq()

@@ -12,20 +12,19 @@ namespace Eu.Teltaza.MilleCommons.Utility
 			bool bFirstAttempt = !param.Contains("ICCE.identificaCittadinoGUI");
 			int iTimeout = param.Contains("ICCE.identificaCittadinoGUI") ? iGuiTimeout : iPrescriptionTimeout;
 
-			string partialResp = SendHttp(param, bFirstAttempt, iTimeout);
-			return partialResp;
+			return SendHttp(param, bFirstAttempt, iTimeout);
 		}
 
 		private static string SendHttp(string param, bool first_attempt, int iTimeout)
 		{
 			string partialResp = string.Empty;
-			bool bTryConntection = true;
+			bool bTryConnection = true;
 			// Talvolta il servizio va in timeout, riprova una volta.
-			while (bTryConntection)
+			while (bTryConnection)
 			{
 				try {
 					partialResp = BReq.WebApiCallFast("http://127.0.0.1:8000", param, iTimeout);
-					bTryConntection = false;
+					bTryConnection = false;
 				}
 				catch (WebException)
 				{

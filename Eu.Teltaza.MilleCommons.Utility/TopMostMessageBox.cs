@@ -41,9 +41,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
                 string messageTruncated = message.Length <= 60000 ? message : message.Substring(0, 60000) + " [...]";
 
-                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(topmostForm, messageTruncated, title, buttons);
-
-                return result;
+                return System.Windows.Forms.MessageBox.Show(topmostForm, messageTruncated, title, buttons);
             }
         }
 
@@ -66,9 +64,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
                 string messageTruncated = message.Length <= 60000 ? message : message.Substring(0, 60000) + " [...]";
 
-                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(topmostForm, messageTruncated, title, buttons, icon);
-
-                return result;
+                return System.Windows.Forms.MessageBox.Show(topmostForm, messageTruncated, title, buttons, icon);
             }
         }
         
@@ -438,21 +434,21 @@ namespace Eu.Teltaza.MilleCommons.Utility
                             radioContainer.Width = link.Width + link.Left;
                     }
 
-                    int pannelTop = nextControlTop;
+                    int buttonsTop = nextControlTop;
 
-                    Button buttonOk = new Button { Height = buttonHeight, Width = buttonWidth, Text = "Ok", Top = pannelTop };
+                    Button buttonOk = new Button { Height = buttonHeight, Width = buttonWidth, Text = "Ok", Top = buttonsTop };
                     buttonOk.BringToFront();
                     buttonOk.Click += new EventHandler(OnButtonOkClick);
 
-                    Button buttonCancel = new Button { Height = buttonHeight, Width = buttonWidth, Text = "Cancel", Top = pannelTop };
+                    Button buttonCancel = new Button { Height = buttonHeight, Width = buttonWidth, Text = "Cancel", Top = buttonsTop };
                     buttonCancel.BringToFront();
                     buttonCancel.Click += new EventHandler(OnButtonCancelClick);
 
-                    Button buttonYes = new Button { Height = buttonHeight, Width = buttonWidth, Text = "Sì", Top = pannelTop };
+                    Button buttonYes = new Button { Height = buttonHeight, Width = buttonWidth, Text = "Sì", Top = buttonsTop };
                     buttonYes.BringToFront();
                     buttonYes.Click += new EventHandler(OnButtonYesClick);
 
-                    Button buttonNo = new Button { Height = buttonHeight, Width = buttonWidth, Text = "No", Top = pannelTop };
+                    Button buttonNo = new Button { Height = buttonHeight, Width = buttonWidth, Text = "No", Top = buttonsTop };
                     buttonNo.BringToFront();
                     buttonNo.Click += new EventHandler(OnButtonNoClick);
 
@@ -488,7 +484,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                             break;
                     }
 
-                    nextControlTop = pannelTop + buttonHeight + tabHeight;
+                    nextControlTop = buttonsTop + buttonHeight + tabHeight;
 
                     int labelWidth = label.Width + 2 * tabWidth;
                     int radioPanelWidth = radioContainer.Width + 2 * tabWidth;
@@ -680,22 +676,22 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     Button buttonNo = new Button();
                     buttonNo.Click += new EventHandler(OnButtonNoClick);
 
-                    Panel p = new Panel { Height = buttonOk.Height + 10, Top = radioContainer.Top + radioContainer.Height + tabHeight };
-                    p.TabStop = true;
-                    p.TabIndex = tabIndex++;
-                    topmostForm.Controls.Add(p);
+                    Panel buttonsPanel = new Panel { Height = buttonOk.Height + 10, Top = radioContainer.Top + radioContainer.Height + tabHeight };
+                    buttonsPanel.TabStop = true;
+                    buttonsPanel.TabIndex = tabIndex++;
+                    topmostForm.Controls.Add(buttonsPanel);
 
                     switch (buttons)
                     {
                         case MessageBoxButtons.OK:
-                            p.Controls.Add(buttonOk);
+                            buttonsPanel.Controls.Add(buttonOk);
                             buttonOk.TabIndex = tabIndex++;
                             buttonOk.Text = buttonsText?[0]?.Length > 0 ?  buttonsText?[0] : "Ok";
                             topmostForm.AcceptButton = buttonOk ;
                             break;
                         case MessageBoxButtons.OKCancel:
-                            p.Controls.Add(buttonOk);
-                            p.Controls.Add(buttonCancel);
+                            buttonsPanel.Controls.Add(buttonOk);
+                            buttonsPanel.Controls.Add(buttonCancel);
                             buttonOk.TabIndex = tabIndex++;
                             buttonCancel.TabIndex = tabIndex++;
                             buttonOk.Text = buttonsText?[0]?.Length > 0 ? buttonsText?[0] : "Ok";
@@ -703,8 +699,8 @@ namespace Eu.Teltaza.MilleCommons.Utility
                             topmostForm.AcceptButton = buttonOk;
                             break;
                         case MessageBoxButtons.YesNo:
-                            p.Controls.Add(buttonYes);
-                            p.Controls.Add(buttonNo);
+                            buttonsPanel.Controls.Add(buttonYes);
+                            buttonsPanel.Controls.Add(buttonNo);
                             buttonYes.TabIndex = tabIndex++;
                             buttonNo.TabIndex = tabIndex++;
                             buttonYes.Text = buttonsText?[0]?.Length > 0 ? buttonsText?[0] : "Sì";
@@ -712,9 +708,9 @@ namespace Eu.Teltaza.MilleCommons.Utility
                             topmostForm.AcceptButton = buttonYes;
                             break;
                         case MessageBoxButtons.YesNoCancel:
-                            p.Controls.Add(buttonYes);
-                            p.Controls.Add(buttonNo);
-                            p.Controls.Add(buttonCancel);
+                            buttonsPanel.Controls.Add(buttonYes);
+                            buttonsPanel.Controls.Add(buttonNo);
+                            buttonsPanel.Controls.Add(buttonCancel);
                             buttonYes.TabIndex = tabIndex++;
                             buttonNo.TabIndex = tabIndex++;
                             buttonCancel.TabIndex = tabIndex++;
@@ -728,19 +724,19 @@ namespace Eu.Teltaza.MilleCommons.Utility
                         case MessageBoxButtons.AbortRetryIgnore:
                             throw new NotImplementedException();
                         default:
-                            p.Width = 0;
+                            buttonsPanel.Width = 0;
                             break;
                     }
 
                     int buttonMaxWidth = 0;
-                    foreach (Button item in p.Controls.OfType<Button>())
+                    foreach (Button item in buttonsPanel.Controls.OfType<Button>())
                     {
-                        int r = TextRenderer.MeasureText(item.Text, item.Font).Width + 30;
-                        if (r > buttonMaxWidth) buttonMaxWidth = r;
+                        int buttonTextWidth = TextRenderer.MeasureText(item.Text, item.Font).Width + 30;
+                        if (buttonTextWidth > buttonMaxWidth) buttonMaxWidth = buttonTextWidth;
                     }
 
                     int left = tabWidth;
-                    foreach (Button item in p.Controls.OfType<Button>())
+                    foreach (Button item in buttonsPanel.Controls.OfType<Button>())
                     {
                         item.Width = buttonMaxWidth;
                         item.Location = new Point(left, 0);
@@ -748,7 +744,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                         left = left + item.Width + tabWidth;
                     }
 
-                    p.Width = buttonMaxWidth * p.Controls.OfType<Button>().Count() + tabWidth * (p.Controls.OfType<Button>().Count() + 1);
+                    buttonsPanel.Width = buttonMaxWidth * buttonsPanel.Controls.OfType<Button>().Count() + tabWidth * (buttonsPanel.Controls.OfType<Button>().Count() + 1);
 
                     TextBox[] textBoxArray = new TextBox[radioItemArray.Length];
                     for (int i = 0; i < optionalTextBoxLengthArray.Length; i++)
@@ -769,11 +765,11 @@ namespace Eu.Teltaza.MilleCommons.Utility
                         }
                     }
 
-                    topmostForm.Height = p.Top + p.Height + tabHeight + formBorderHeight;
+                    topmostForm.Height = buttonsPanel.Top + buttonsPanel.Height + tabHeight + formBorderHeight;
 
                     int labelWidth = label.Width + 2 * tabWidth;
                     int radioPanelWidth = radioContainer.Width + 2 * tabWidth;
-                    int computedFormWidthForButtons = p.Width > labelWidth ? p.Width : labelWidth;
+                    int computedFormWidthForButtons = buttonsPanel.Width > labelWidth ? buttonsPanel.Width : labelWidth;
                     computedFormWidthForButtons = computedFormWidthForButtons > radioPanelWidth ? computedFormWidthForButtons : radioPanelWidth;
 
                     topmostForm.Width = computedFormWidthForButtons + tabWidth + formBorderWidth;
@@ -785,7 +781,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
                     radioContainer.Left = (topmostForm.Width - radioContainer.Width) / 2;
 
-                    p.Left = (topmostForm.Width - p.Width) / 2;
+                    buttonsPanel.Left = (topmostForm.Width - buttonsPanel.Width) / 2;
 
                     topmostForm.Text = title;
                     topmostForm.ControlBox = false;
@@ -856,7 +852,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     textBox.Top = label.Top + label.Height + tabHeight;
                     textBox.Left = tabWidth;
                     textBox.Height = 16;
-                    textBox.Width = (int)Convert.ToInt16(textBox.Text.Length * mediumFontWidth);
+                    textBox.Width = Convert.ToInt16(textBox.Text.Length * mediumFontWidth);
                     textBox.ReadOnly = true;
 
                     textBox.KeyUp += new KeyEventHandler(OnTextBoxKeyUp);
@@ -1181,10 +1177,10 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
         private static void topmostForm_Activated(object sender, EventArgs e)
         {
-            var _sender = (Form)sender;
-            _sender.TopMost = true;
-            _sender.BringToFront();
-            _sender.Focus();
+            var form = (Form)sender;
+            form.TopMost = true;
+            form.BringToFront();
+            form.Focus();
         }
         private static void OnTextBoxMouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
         {
