@@ -51,7 +51,7 @@ namespace Eu.Teltaza.MilleCommons.FhirManager
         {
             m_MethodName = nameof(SendBundle);
 
-            ServicePointManager.ServerCertificateValidationCallback = (object o, X509Certificate a, X509Chain b, SslPolicyErrors c) => c == SslPolicyErrors.None;
+            ServicePointManager.ServerCertificateValidationCallback = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             var fhirClient = new FhirClient(BaseUrl, false);
@@ -95,7 +95,7 @@ namespace Eu.Teltaza.MilleCommons.FhirManager
 
             m_MethodName = nameof(Search) + typeof(TResource).Name;
 
-            ServicePointManager.ServerCertificateValidationCallback = (object o, X509Certificate a, X509Chain b, SslPolicyErrors c) => c == SslPolicyErrors.None;
+            ServicePointManager.ServerCertificateValidationCallback = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             var fhirClient = new FhirClient(BaseUrl, false);
@@ -126,7 +126,7 @@ namespace Eu.Teltaza.MilleCommons.FhirManager
 
             m_MethodName = nameof(Read) + typeof(TResource).Name;
 
-            ServicePointManager.ServerCertificateValidationCallback = (object o, X509Certificate a, X509Chain b, SslPolicyErrors c) => c == SslPolicyErrors.None;
+            ServicePointManager.ServerCertificateValidationCallback = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             var fhirClient = new FhirClient(BaseUrl, false);
