@@ -195,8 +195,7 @@ namespace Eu.Teltaza.MillePatients
             }
             else //autenticazione via userID - password
             {
-                System.Net.NetworkCredential credentials = new System.Net.NetworkCredential(cred.Username, cred.Password);
-                es.Credentials = credentials;
+                es.Credentials = new System.Net.NetworkCredential(cred.Username, cred.Password);
                 es.Username = cred.Username;
                 es.Password = cred.Password;
             }
@@ -304,8 +303,7 @@ namespace Eu.Teltaza.MillePatients
             }
             else //autenticazione via userID - password
             {
-                System.Net.NetworkCredential credentials = new System.Net.NetworkCredential(cred.Username, cred.Password);
-                es.Credentials = credentials;
+                es.Credentials = new System.Net.NetworkCredential(cred.Username, cred.Password);
                 es.Username = cred.Username;
                 es.Password = cred.Password;
             }
@@ -324,7 +322,6 @@ namespace Eu.Teltaza.MillePatients
 
                 base.LogRequest(requestDUMP, ConfigurationsProvider.ElencoEsentiRedditoMEF, "");
 
-                result = null;
                 if (string.IsNullOrEmpty(forcedResponseForDebug))
                 {
                     result = es.listaEsentiPerReddito();

@@ -19,7 +19,7 @@ namespace Eu.Teltaza.MillePatients
         private const string _Patient_Uri = "general-practitioner:identifier=" + FHIRConstants._Identifier_CodiceFiscale + "|";
 
         /// <summary> Pazienti soggetto di un piano di cura di presa in carico non annullato </summary>
-        private const string _Patient_Param_IstanceOf_Definition = "_has:CarePlan:subject:definition=PlanDefinition/presa-in-carico-mmg";
+        private const string _Patient_Param_InstanceOf_Definition = "_has:CarePlan:subject:definition=PlanDefinition/presa-in-carico-mmg";
 
         /// <summary>
         /// Operazione Get Patients
@@ -38,14 +38,13 @@ namespace Eu.Teltaza.MillePatients
         public override List<PatientFull> GetPatientList(IPractitioner titolare, ICredentials cred, System.Security.Cryptography.X509Certificates.X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null)
         {
             string endpoint = !string.IsNullOrWhiteSpace(forcedEndpoint) ? forcedEndpoint : _Patient_Endpoint;
-            Type typeModel = typeof(Patient);
-            string[] requestUris = new string[2] { _Patient_Uri + titolare.CodiceFiscale, _Patient_Param_IstanceOf_Definition };
+            string[] requestUris = new string[2] { _Patient_Uri + titolare.CodiceFiscale, _Patient_Param_InstanceOf_Definition };
             timeout = timeout != 0 ? timeout : 30000;
-            Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeModel, requestUris, tokenSAML, authCert, timeout, DelegateLogFunction, DelegateLogFileFunction);
+            Bundle response = !string.IsNullOrWhiteSpace(forcedResponseForDebug) ? (Bundle)FhirManager.FhirXmlDeserialize(forcedResponseForDebug) : FhirManager.FhirServiceSearchCore(endpoint, typeof(Patient), requestUris, tokenSAML, authCert, timeout, DelegateLogFunction, DelegateLogFileFunction);
             return response.Entry.Select(p => new PatientFull()
             {
                 CodiceFiscale = ((Patient)p.Resource).Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_CodiceFiscale)).Value,
-                IdAnagraficoDiProgetto = new KeyValuePair<string, string>("http://www.teltaza.eu/fhir/veneto/dossier/v7", ((Patient)p.Resource).Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_IdAnagraficoDiProgetto)).Value)
+                IdAnagraficoDiProgetto = new KeyValuePair<string, string>(FHIRConstants._Identifier_IdAnagraficoDiProgetto, ((Patient)p.Resource).Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_IdAnagraficoDiProgetto)).Value)
             }).ToList();
         }
 

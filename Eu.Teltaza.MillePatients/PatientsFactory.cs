@@ -12,23 +12,23 @@ namespace Eu.Teltaza.MillePatients
         /// <returns></returns>
         public static PatientsHandler GetInstance(string projectId)
         {
-            PatientsHandler hand = null;
+            PatientsHandler handler = null;
 
             //type.GetTypes() mi ritorna tutte le type dell'assembly a cui appartiene PatientsHandler
-            foreach(Type t in typeof(PatientsHandler).Assembly.GetTypes())
+            foreach(Type type in typeof(PatientsHandler).Assembly.GetTypes())
             {
                 //se type è di tipo attribuito alla variabile dichiarata come typeof(PatientsHandler) e non
                 //è un'interfaccia...
-                if (typeof(PatientsHandler).IsAssignableFrom(t) && !t.IsInterface)
+                if (typeof(PatientsHandler).IsAssignableFrom(type) && !type.IsInterface)
                 { 
                     // ...posso confrontare il tipo della classe (type.Name) con l'id progetto...
-                    if(t.Name.EndsWith(projectId))                    
+                    if(type.Name.EndsWith(projectId))                    
                         // ...e se sono compatibili la creo come Activator e restituisco la corretta implementazione
-                        hand = (PatientsHandler)Activator.CreateInstance(t);
+                        handler = (PatientsHandler)Activator.CreateInstance(type);
                 }
             };
 
-            return hand;
+            return handler;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Eu.Teltaza.MillePatients
         /// <returns></returns> 
         /// <param name="authCert">Base64 del Certificato da inserire nell'SSLRequest sulla pagina aspx chiamante attraverso apposite funzioni sul dll di authentication</param>
         /// <param name="timeout">Timeout per la connessione. Default = 0 che equivale ad attendere forever</param> 
-        public abstract List<ExemptionOnPatient> GetExemptionList(IPractitioner referringPractitioner, ICredentials cred, X509Certificate2 authCer, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null);
+        public abstract List<ExemptionOnPatient> GetExemptionList(IPractitioner referringPractitioner, ICredentials cred, X509Certificate2 authCert, int timeout = 0, string forcedEndpoint = "", string forcedResponseForDebug = "", string tokenSAML = null);
 
 
         /// <summary>
