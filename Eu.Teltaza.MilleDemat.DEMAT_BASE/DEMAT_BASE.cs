@@ -157,9 +157,9 @@ namespace Eu.Teltaza.MilleDemat
             }
         }
 
-        private XslCompiledTransform xct;
-        private XsltSettings xs;
-        private XmlUrlResolver xur;
+        private XslCompiledTransform xslCompiledTransform;
+        private XsltSettings xsltSettings;
+        private XmlUrlResolver xmlUrlResolver;
 
         protected virtual string SendDematPrescriptionOkMessage
         {
@@ -266,13 +266,13 @@ namespace Eu.Teltaza.MilleDemat
 
         private void Initialize(string xsltRelFileName)
         {
-            xct = new XslCompiledTransform();
-            xs = new XsltSettings(true, true);
-	        xur = new XmlUrlResolver();
+            xslCompiledTransform = new XslCompiledTransform();
+            xsltSettings = new XsltSettings(true, true);
+	        xmlUrlResolver = new XmlUrlResolver();
 
             try
             {
-                xct.Load(xsltRelFileName);
+                xslCompiledTransform.Load(xsltRelFileName);
             }
             catch (Exception ex)
             {
@@ -429,7 +429,7 @@ namespace Eu.Teltaza.MilleDemat
             return new PrescriptionResponse(responseMetadata, this.sessionParameters);
             #endregion Return
         }
-        public static string GetDematXmlForAsyncRedPrescription(string projectId, string xmlMwPrescriptionPre, string NRE, Dictionary<string, string> regionalParameters, Practitioner utenteCorrente, Practitioner titolareAssistito, Practitioner firmatarioRicetta, Practitioner intestatarioRicetta, string SOLE_OPZIONE_mcchn_idntfctr, LogExFunction log, LogFileFunction logFile)
+        public static string GetDematXmlForAsyncRedPrescription(string projectId, string xmlMwPrescriptionPre, string NRE, Dictionary<string, string> regionalParameters, Practitioner utenteCorrente, Practitioner titolareAssistito, Practitioner firmatarioRicetta, Practitioner intestatarioRicetta, string SOLE_OPZIONE_macchina_identificatore, LogExFunction log, LogFileFunction logFile)
         {
             var result = string.Empty;
 
@@ -486,7 +486,7 @@ namespace Eu.Teltaza.MilleDemat
         {
             if (!"true".Equals(this.readOnlyMetadata.StampaFacsimile))
             {
-                responseMetadata.DataSetVersion = responseMetadata.DataSetVersion.Replace("2.", "1.");
+                responseMetadata.DataSetVersion = responseMetadata.DataSetVersion.Replace(DataSetVersionType.DS2_, DataSetVersionType.DS1_);
                 responseMetadata.SuspensionType = redPrescriptionGenesisType.ToString();
                 LogInfo(internalMessage);
                 responseMetadata.Info += internalMessage;
@@ -857,9 +857,9 @@ namespace Eu.Teltaza.MilleDemat
                     printStream = DoMemoStream(xmlMwPrescription, authenticationCode, nre, iup, doctorSurname, doctorName, progrPrescrList, codProdPrestList, tipoAmbulatorioList, regionalInformation, comunicationForMemo);
                 }
 
-                var xmlDccumentPrintStream = GetXmlPrintStream(printStream);
+                var xmlDocumentPrintStream = GetXmlPrintStream(printStream);
 
-                if (responseMetadata.DataSetVersion == "2.1" || responseMetadata.DataSetVersion == "2.2")
+                if (responseMetadata.DataSetVersion == DataSetVersionType.DS21 || responseMetadata.DataSetVersion == DataSetVersionType.DS22)
                 {
                     if (responseMetadata.Status != PrescriptionStatus.Suspended)
                     {
@@ -871,7 +871,7 @@ namespace Eu.Teltaza.MilleDemat
                 responseMetadata.ReturnedNre = nre;
                 responseMetadata.ReturnedNrbe = nrbe;
                 responseMetadata.ReturnedPinNrbe = pinNrbe;
-                responseMetadata.XmlPrintStream = xmlDccumentPrintStream;
+                responseMetadata.XmlPrintStream = xmlDocumentPrintStream;
                 responseMetadata.TimeLast = DateTime.Now;
 
                 responseMetadata.RegionalParameters.AddParameter("Nre", nre);
@@ -977,7 +977,7 @@ namespace Eu.Teltaza.MilleDemat
                     {
                         var tipoDematPrescrizioneErogata = responseMetadata.RegionalParameters.GetParameter("TipoDematPrescrizioneErogata");
 
-                        var cancellationOk = "Prescrizione " + (tipoDematPrescrizioneErogata.StartsWith("2.") ? "dematerializzata " : string.Empty) + "cancellata con successo";
+                        var cancellationOk = "Prescrizione " + (tipoDematPrescrizioneErogata.StartsWith(DataSetVersionType.DS2_) ? "dematerializzata " : string.Empty) + "cancellata con successo";
                         cancellationOk += " (" + responseMetadata.ReturnedAuthenticationCode + ")";
 
                         DematUtils.DoNotify(NotifyType.Information, cancellationOk);
@@ -1146,16 +1146,16 @@ namespace Eu.Teltaza.MilleDemat
 
             if (nextAction == DialogManagerActionType.Don_t_Send_Prescription)
             {
-                responseMetadata.DataSetVersion = "2.0";
+                responseMetadata.DataSetVersion = DataSetVersionType.DS20;
             }
             else if (nextAction == DialogManagerActionType.Don_t_Send_Prescription_BUT_Suspend_It)
             {
                 // errore di connessione con decadenza-> send non fatta ma prescrizione allineabile a pds
-                responseMetadata.DataSetVersion = "2.1";
+                responseMetadata.DataSetVersion = DataSetVersionType.DS21;
             }
             else if (nextAction == DialogManagerActionType.Don_t_Send_Prescription_AND_Just_Print_It)
             {
-                responseMetadata.DataSetVersion = "2.2";
+                responseMetadata.DataSetVersion = DataSetVersionType.DS22;
             }
             #endregion
         }
@@ -1165,20 +1165,20 @@ namespace Eu.Teltaza.MilleDemat
             var patientFullName = GetPatientFullNameFromXmlMwPrescription(xmlMwPrescription);
             var prescriptionList = GetPrescriptionListFromXmlMwPrescription(xmlMwPrescription);
 
-            var toBePrintred_connectionError = "Il Servizio di Accoglienza " + this.TipoServizioAccoglienza + (notifyMessage.ToLower().Contains("timeout") ? " non è raggiungibile per Timeout. " : " non è al momento raggiungibile. ") + Environment.NewLine +
+            var toBePrinted_connectionError = "Il Servizio di Accoglienza " + this.TipoServizioAccoglienza + (notifyMessage.ToLower().Contains("timeout") ? " non è raggiungibile per Timeout. " : " non è al momento raggiungibile. ") + Environment.NewLine +
                                                "L'impegnativa, relativa all'assistito " + patientFullName + ", contenente:" + Environment.NewLine +
                                                Environment.NewLine +
                                                " - " + prescriptionList.Replace("|", Environment.NewLine + " - ") + Environment.NewLine +
                                                Environment.NewLine +
                                                "non è stata inviata." + Environment.NewLine;
 
-            var toBePrintred_rejected = "Il Servizio di Accoglienza Regionale/Centrale ha rifiutato l'impegnativa, relativa all'assistito " + patientFullName + " contenente:" + Environment.NewLine +
+            var toBePrinted_rejected = "Il Servizio di Accoglienza Regionale/Centrale ha rifiutato l'impegnativa, relativa all'assistito " + patientFullName + " contenente:" + Environment.NewLine +
                                         Environment.NewLine +
                                         " - " + prescriptionList.Replace("|", Environment.NewLine + " - ") + Environment.NewLine +
                                         Environment.NewLine +
                                         (!string.IsNullOrWhiteSpace(notifyMessage) ? "(" + notifyMessage?.Trim() + ")" + Environment.NewLine : string.Empty);
 
-            var toBePrintred_success = "L'impegnativa relativa all'assistito " + patientFullName + " contenente:" + Environment.NewLine +
+            var toBePrinted_success = "L'impegnativa relativa all'assistito " + patientFullName + " contenente:" + Environment.NewLine +
                                        Environment.NewLine +
                                        " - " + prescriptionList.Replace("|", Environment.NewLine + " - ") + Environment.NewLine +
                                        Environment.NewLine +
@@ -1186,31 +1186,31 @@ namespace Eu.Teltaza.MilleDemat
 
             #region internals
             if (chooseType == AsyncQueueManagementChoiceType.Option_Connection_Error_Suspend_Prescription)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
             if (chooseType == AsyncQueueManagementChoiceType.Option_Connection_Error_Print_Red)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
             if (chooseType == AsyncQueueManagementChoiceType.Option_Connection_Error_Do_Red_Later)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
             if (chooseType == AsyncQueueManagementChoiceType.Option_Rejection_Error_Force_To_Red)
-                return toBePrintred_rejected;
+                return toBePrinted_rejected;
             if (chooseType == AsyncQueueManagementChoiceType.Option_Rejection_Error_Force_To_Red_Print_Now_Send_Later)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
             if (chooseType == AsyncQueueManagementChoiceType.Option_Rejection_Error_Force_To_Red_Do_Red_Later)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
 
             if (chooseType == AsyncQueueManagementChoiceType.Option_Rejection)
-                return toBePrintred_rejected;
+                return toBePrinted_rejected;
             if (chooseType == AsyncQueueManagementChoiceType.Option_Rejection_Force)
-                return toBePrintred_rejected;
+                return toBePrinted_rejected;
 
             if (chooseType == AsyncQueueManagementChoiceType.WaitForUserSelection)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
             if (chooseType == AsyncQueueManagementChoiceType.Send_Prescription)
-                return toBePrintred_connectionError;
+                return toBePrinted_connectionError;
             if (chooseType == AsyncQueueManagementChoiceType.Success_Option_Steady)
-                return toBePrintred_success;
+                return toBePrinted_success;
             if (chooseType == AsyncQueueManagementChoiceType.Success_Option_Force)
-                return toBePrintred_success;
+                return toBePrinted_success;
             #endregion
 
             LogError("chooseType di tipo non gestito (" + chooseType.ToString() + ")");
@@ -1229,9 +1229,9 @@ namespace Eu.Teltaza.MilleDemat
 
             try
             {
-                XmlDocument xmlDocument_1 = new XmlDocument();
-                xmlDocument_1.LoadXml(xmlMwPrescriptionPre);
-                string typeXsl = xmlDocument_1.DocumentElement.Name;
+                XmlDocument xmlDocument = new XmlDocument();
+                xmlDocument.LoadXml(xmlMwPrescriptionPre);
+                string typeXsl = xmlDocument.DocumentElement.Name;
 
 
                 if (titolareAssistito == null && log != null)
@@ -1246,22 +1246,22 @@ namespace Eu.Teltaza.MilleDemat
                 {
                     log("intestatario invio non definito", LogLevel.ERROR, string.Empty, null);
                 }
-                xmlDocument_1 = MilleUtils.GetMwPrescriptionPost(projectId, xmlMwPrescriptionPre, regionalParameters, titolareAssistito, firmatarioRicetta, intestatarioRicetta);
-                xmlDocument_1 = MilleUtils.SetValue(xmlDocument_1, typeXsl + "/Elenco_impegnative/IMPEGNATIVA/demat_iup", iupForDematPrescription);
+                xmlDocument = MilleUtils.GetMwPrescriptionPost(projectId, xmlMwPrescriptionPre, regionalParameters, titolareAssistito, firmatarioRicetta, intestatarioRicetta);
+                xmlDocument = MilleUtils.SetValue(xmlDocument, typeXsl + "/Elenco_impegnative/IMPEGNATIVA/demat_iup", iupForDematPrescription);
 
                 var addonTitolarePaziente = regionalParameters.GetParameter("AddonTitolarePaziente");
                 if (!string.IsNullOrEmpty(addonTitolarePaziente))
                 {
-                    xmlDocument_1 = MilleUtils.SetValue(xmlDocument_1, typeXsl + "/Intestazione/MEDICO_TITOLARE/MMG/Addon", addonTitolarePaziente);
+                    xmlDocument = MilleUtils.SetValue(xmlDocument, typeXsl + "/Intestazione/MEDICO_TITOLARE/MMG/Addon", addonTitolarePaziente);
                 }
 
                 var elencoCfFittizi = regionalParameters.GetParameter("elenco_cf_fittizi");
                 if (!string.IsNullOrEmpty(elencoCfFittizi))
                 {
-                    xmlDocument_1 = MilleUtils.SetValue(xmlDocument_1, typeXsl + "/Intestazione/MEDICO_TITOLARE/MMG/elenco_cf_fittizi", elencoCfFittizi);
+                    xmlDocument = MilleUtils.SetValue(xmlDocument, typeXsl + "/Intestazione/MEDICO_TITOLARE/MMG/elenco_cf_fittizi", elencoCfFittizi);
                 }
 
-                xmlMwPrescriptionPost = xmlDocument_1.InnerXml;
+                xmlMwPrescriptionPost = xmlDocument.InnerXml;
                 if (logFile != null)
                 {
                     logFile(xmlMwPrescriptionPost, "pds_mw_prescription_post.xml", true);
@@ -1324,9 +1324,9 @@ namespace Eu.Teltaza.MilleDemat
 
             XmlNode Impegnativa = xmlDocument.CreateElement("IMPEGNATIVA");
 
-                XmlNode fasciaCCN = xmlDocument.CreateElement("concesso_ssn");
-                fasciaCCN.InnerText = (!fasciaC).ToString().ToLower();
-                Impegnativa.AppendChild(fasciaCCN);
+                XmlNode concessoSsn = xmlDocument.CreateElement("concesso_ssn");
+                concessoSsn.InnerText = (!fasciaC).ToString().ToLower();
+                Impegnativa.AppendChild(concessoSsn);
 
                 if (!fasciaC)
                 {
@@ -1366,23 +1366,23 @@ namespace Eu.Teltaza.MilleDemat
 
             #region Medico_INVIANTE e Medico_FIRMATARIO
             var medicoInviante = this.utenteCorrente;
-            string ai_tt_qn_type_datas;
-            string ai_tt_qn_type_desc_datas;
+            string professionistaType;
+            string professionistaDescription;
             var functionDescription = "medico che sta eseguendo la cancellazione";
-            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, medicoInviante, ai_tt_qn_type_datas = "MEDICO_INVIANTE", functionDescription);
+            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, medicoInviante, professionistaType = "MEDICO_INVIANTE", functionDescription);
 
             var firmatarioRicetta = this.firmatarioRicetta;
             functionDescription = "medico che ha firmato la prescrizione";
-            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, firmatarioRicetta, ai_tt_qn_type_datas = "MEDICO_FIRMATARIO_PRESCRIZIONE", functionDescription);
+            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, firmatarioRicetta, professionistaType = "MEDICO_FIRMATARIO_PRESCRIZIONE", functionDescription);
 
             var intestatarioRicetta = this.intestatarioRicetta;
             functionDescription = "medico intestatario dell'eventuale NRE della prescrizione";
-            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, intestatarioRicetta, ai_tt_qn_type_datas = "MEDICO_INTESTATARIO_PRESCRIZIONE", functionDescription);
+            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, intestatarioRicetta, professionistaType = "MEDICO_INTESTATARIO_PRESCRIZIONE", functionDescription);
 
             var medicoTitolarePaziente = this.titolareAssistito;
-            ai_tt_qn_type_datas = "MEDICO_TITOLARE_PAZIENTE";
-            ai_tt_qn_type_desc_datas = "medico titolare del paziente";
-            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, medicoTitolarePaziente, ai_tt_qn_type_datas, ai_tt_qn_type_desc_datas);
+            professionistaType = "MEDICO_TITOLARE_PAZIENTE";
+            professionistaDescription = "medico titolare del paziente";
+            MilleUtils.AddProfessionistaToXdMwPrescription(xmlDocument, medicoTitolarePaziente, professionistaType, professionistaDescription);
             #endregion
 
             #region Nodo Paziente
@@ -1632,17 +1632,17 @@ namespace Eu.Teltaza.MilleDemat
                 tipoAmbulatorio = tipoAmbulatorio.Substring(0, tipoAmbulatorio.Length - 1);
             }
 
-            var spltSOLE_OPZIONE_mcchn_idntfctr = progrPrescr.Split('|');
+            var splittedProgrPrescr = progrPrescr.Split('|');
             var splittedTipoAmbulatorio = tipoAmbulatorio.Split('|');
 
             var index_child = 0;
             foreach (XmlNode child in xmlExternalPrescription.SelectSingleNode(ricettaDemat + elencoPrescrizioni).ChildNodes)
             {
                 index_child++;
-                for (var i = 0; i < spltSOLE_OPZIONE_mcchn_idntfctr.Length; i++)
+                for (var i = 0; i < splittedProgrPrescr.Length; i++)
                 {
                     int prescrId;
-                    if (int.TryParse(spltSOLE_OPZIONE_mcchn_idntfctr[i], out prescrId))
+                    if (int.TryParse(splittedProgrPrescr[i], out prescrId))
                     {
                         if (i < splittedTipoAmbulatorio.Length)
                         {
@@ -1714,7 +1714,7 @@ namespace Eu.Teltaza.MilleDemat
 
         private string GetPrescriptionListFromXmlMwPrescription(string xmlMwPrescription)
         {
-            string prescrptionList = string.Empty;
+            string prescriptionList = string.Empty;
             try
             {
                 var xmlDocument = new XmlDocument();
@@ -1723,25 +1723,25 @@ namespace Eu.Teltaza.MilleDemat
                 string path_lista = typeXsl + "/Elenco_prescrizioni_accertamenti/PRESCRIZIONE_ACCERTAMENTO";
                 string prescriptionNameLabel = "nome_prescrizione";
 
-                var occ2 = MilleUtils.GetOccurrences(xmlDocument, path_lista);
-                if (occ2 == 0)
+                var occurrences = MilleUtils.GetOccurrences(xmlDocument, path_lista);
+                if (occurrences == 0)
                 {
                     path_lista = typeXsl + "/Elenco_prescrizioni_farmaci/PRESCRIZIONE_FARMACO";
                     prescriptionNameLabel = "nome_farmaco_stampato";
-                    occ2 = MilleUtils.GetOccurrences(xmlDocument, path_lista);
+                    occurrences = MilleUtils.GetOccurrences(xmlDocument, path_lista);
 
-                    if (occ2 == 0)
+                    if (occurrences == 0)
                     {
                         path_lista = typeXsl + "/Elenco_prescrizioni_varie/PRESCRIZIONE_VARIA";
                         prescriptionNameLabel = "nome_prescrizione";
-                        occ2 = MilleUtils.GetOccurrences(xmlDocument, path_lista);
+                        occurrences = MilleUtils.GetOccurrences(xmlDocument, path_lista);
                     }
                 }
-                for (int i = 1; i <= occ2; i++)
+                for (int i = 1; i <= occurrences; i++)
                 {
-                    prescrptionList += MilleUtils.GetValue(xmlDocument, path_lista + "[" + i.ToString() + "]/" + prescriptionNameLabel);
-                    if (i < occ2)
-                        prescrptionList += "|";
+                    prescriptionList += MilleUtils.GetValue(xmlDocument, path_lista + "[" + i.ToString() + "]/" + prescriptionNameLabel);
+                    if (i < occurrences)
+                        prescriptionList += "|";
                 }
             }
             catch (Exception ex)
@@ -1749,12 +1749,12 @@ namespace Eu.Teltaza.MilleDemat
                 LogError("problemi nel recupero lista prescrizioni");
                 LogError("problemi nel recupero lista prescrizioni", ex);
             }
-            return prescrptionList;
+            return prescriptionList;
         }
 
         protected string GetPrescriptionTypeFromXmlMwPrescription(string xmlMwPrescription)
         {
-            string prescrptionType = string.Empty;
+            string prescriptionType = string.Empty;
             
             try
             {
@@ -1762,14 +1762,14 @@ namespace Eu.Teltaza.MilleDemat
                 xmlDocument.LoadXml(xmlMwPrescription);
 
                 string path_lista = xmlDocument.DocumentElement.Name + "/Elenco_impegnative/IMPEGNATIVA/tipo_impegnativa";
-                prescrptionType = MilleUtils.GetValue(xmlDocument, path_lista).ToUpper();
+                prescriptionType = MilleUtils.GetValue(xmlDocument, path_lista).ToUpper();
             }
             catch (Exception ex)
             {
                 LogError("problemi nel recupero tipo impegnativa");
                 LogError("problemi nel recupero tipo impegnativa", ex);
             }
-            return prescrptionType;
+            return prescriptionType;
         }
         #endregion
 

@@ -5,9 +5,9 @@ namespace Eu.Teltaza.MilleDemat
     public class DematException : Exception
     {
         string notifyMessage = null;
-        public DematException(string message, string notifymessage) : base(message)
+        public DematException(string message, string notifyMessage) : base(message)
         {
-            notifyMessage = notifymessage;
+            this.notifyMessage = notifyMessage;
         }
 
         public string NotifyMessage
