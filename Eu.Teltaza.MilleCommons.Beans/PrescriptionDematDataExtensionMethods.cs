@@ -121,7 +121,7 @@ namespace Eu.Teltaza.MilleCommons.Beans
                         new XElement("PROVPZ", pazienteDemat.Residenza?.Provincia)
                         )),
                     new XElement("DOMICILIOPZ", new XElement("INDIRIZZOPZ",
-                        new XElement("VIA", pazienteDemat.Domicilio?.Via),
+                        new XElement("VIAPZ", pazienteDemat.Domicilio?.Via),
                         new XElement("NUMEROPZ", pazienteDemat.Domicilio?.Numero),
                         new XElement("CAPPZ", pazienteDemat.Domicilio?.Cap),
                         new XElement("COMPZ", pazienteDemat.Domicilio?.Comune?.Nome),

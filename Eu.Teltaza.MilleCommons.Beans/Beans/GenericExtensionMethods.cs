@@ -58,7 +58,7 @@ namespace Eu.Teltaza.MilleCommons.Beans.Beans
             {
                 foreach (char c in asciiString)
                 {
-                    strHex += String.Format("{0:X}", (int)c);
+                    strHex += String.Format("{0:X2}", (int)c);
                 }
             }
             catch
@@ -97,7 +97,7 @@ namespace Eu.Teltaza.MilleCommons.Beans.Beans
             {
                 char hexChar1 = hexString[i];
                 char hexChar2 = hexString[i + 1];
-                byte b = (byte)(hexValues.IndexOf(hexChar1) * 16 + hexValues.IndexOf(hexChar2));
+                byte b = (byte)(hexValues.IndexOf(char.ToUpper(hexChar1)) * 16 + hexValues.IndexOf(char.ToUpper(hexChar2)));
                 bytes[i / 2] = b;
             }
 
