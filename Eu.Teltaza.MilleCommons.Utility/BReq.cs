@@ -97,7 +97,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 						using (var cts = new System.Threading.CancellationTokenSource(timeout))
 						{
 						  var result = client.SendAsync(request_message, cts.Token);
-						  result.Wait(timeout, cts.Token);
+						  result.Wait(timeout);
 						  using (var response_message = result.Result)
 						  {
 							if (response_message.StatusCode != HttpStatusCode.OK)

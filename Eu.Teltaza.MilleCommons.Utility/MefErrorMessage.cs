@@ -74,7 +74,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                 {
                     throw new MefException(MefErrorType.Unauthorized, MefErrorMessage.MSG_SERV_AUTHENTICATION_ERROR);
                 }
-                else if (ex.Message.ToLower().Contains("timeout"))
+                else if (ex.Message.ToLower().Contains("timeout") || ex.Message.ToLower().Contains("timed out"))
                 {
                     throw new MefException(MefErrorType.ServerUnreachable, MefErrorMessage.MSG_SERV_NON_RAGG_TIMEOUT);
                 }
@@ -152,7 +152,16 @@ namespace Eu.Teltaza.MilleCommons.Utility
         public MefException(string message, Exception inner) : base(message, inner) { }
         protected MefException(
           System.Runtime.Serialization.SerializationInfo info,
-          System.Runtime.Serialization.StreamingContext context) { }
+          System.Runtime.Serialization.StreamingContext context) : base(info, context)
+        {
+            errortype = (MefErrorType)info.GetInt32(nameof(ErrorType));
+        }
+
+        public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue(nameof(ErrorType), (int)errortype);
+        }
 
         /// <summary>
         /// Crea una nuova eccezione

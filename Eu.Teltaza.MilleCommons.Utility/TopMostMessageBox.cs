@@ -243,7 +243,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     buttonYes.Width = buttonWidth;
                     buttonYes.BringToFront();
                     buttonYes.Text = "Sì";
-                    buttonYes.Top = label.Top + label.Height + tabHeight;
+                    buttonYes.Top = label.Top + label.Height + link.Height + 5 + tabHeight;
                     buttonYes.Click += new EventHandler(OnButtonYesClick);
 
                     Button buttonNo = new Button();
@@ -251,7 +251,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     buttonNo.Width = buttonWidth;
                     buttonNo.BringToFront();
                     buttonNo.Text = "No";
-                    buttonNo.Top = label.Top + label.Height + tabHeight;
+                    buttonNo.Top = label.Top + label.Height + link.Height + 5 + tabHeight;
                     buttonNo.Click += new EventHandler(OnButtonNoClick);
 
                     int buttonsWidths ;
@@ -290,8 +290,8 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     topmostForm.Controls.Add(link);
 
                     topmostForm.Height += link.Height + 20;
-                    if (link.Width + link.Left > topmostForm.Width)
-                        topmostForm.Width = link.Width + link.Left;
+                    if (link.Width + link.Left + tabWidth + formBorderWidth > formWidth)
+                        formWidth = link.Width + link.Left + tabWidth + formBorderWidth;
 
                     topmostForm.Text = title;
                     topmostForm.ControlBox = false;
@@ -414,7 +414,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
 
                         radioContainer.Controls.Add(radioButtonArray[i]);
 
-                        radioContainer.Height += radioButtonArray[i].Height;
+                        radioContainer.Height += 30;
 
                         if (radioButtonArray[i].Width + radioButtonArray[i].Left > radioContainer.Width)
                             radioContainer.Width = radioButtonArray[i].Width + radioButtonArray[i].Left;
