@@ -72,7 +72,7 @@ namespace Eu.Teltaza.MillePatients
             {
                 base.LogError(exc.Message, exc);
 
-                throw exc;
+                throw;
             }
 
             return result;
@@ -138,7 +138,7 @@ namespace Eu.Teltaza.MillePatients
             {
                 base.LogError(exc.Message, exc);
 
-                throw exc;
+                throw;
             }
 
             return result;
@@ -153,7 +153,7 @@ namespace Eu.Teltaza.MillePatients
             string forcedResponseForDebug = "",
             string tokenSAML = null)
         {
-            return GetPatientList(titolare, cred, authCert, timeout, forcedEndpoint, forcedResponseForDebug)
+            return (GetPatientList(titolare, cred, authCert, timeout, forcedEndpoint, forcedResponseForDebug) ?? new List<MilleCommons.Beans.PatientFull>())
                 .Where(p => !string.IsNullOrEmpty(p.CodiceFiscale))
                 .GroupBy(p => p.CodiceFiscale, StringComparer.OrdinalIgnoreCase)
                 .ToDictionary(p => p.Key, p => p.First(), StringComparer.OrdinalIgnoreCase);
@@ -188,6 +188,7 @@ namespace Eu.Teltaza.MillePatients
             ElencoAssistitiServiceReference.ElencoAssistitiService es = new ElencoAssistitiServiceReference.ElencoAssistitiService();
             if (string.IsNullOrEmpty(forcedEndpoint)) forcedEndpoint = ConfigurationsProvider.ElencoAssistitiMEF;
             es.Url = forcedEndpoint;
+            if (timeout != 0) es.Timeout = timeout;
         
             if (authCert != null) //autenticazione mediante certificato
             {
@@ -295,6 +296,7 @@ namespace Eu.Teltaza.MillePatients
             ElencoEsentiRedditoServiceReference.ListaEsentiRedditoService es = new ElencoEsentiRedditoServiceReference.ListaEsentiRedditoService();
             if (string.IsNullOrEmpty(forcedEndpoint)) forcedEndpoint = ConfigurationsProvider.ElencoEsentiRedditoMEF;
             es.Url = forcedEndpoint;
+            if (timeout != 0) es.Timeout = timeout;
 
 
             if (authCert != null) //autenticazione mediante certificato

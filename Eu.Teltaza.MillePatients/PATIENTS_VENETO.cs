@@ -79,7 +79,7 @@ namespace Eu.Teltaza.MillePatients
             if (patient == null)
                 return null;
             var name = patient.Name.FirstOrDefault();
-            DateTime.TryParse(patient.BirthDate, out DateTime birthDate);
+            DateTime.TryParseExact(patient.BirthDate, new[] { "yyyy-MM-dd", "yyyy-MM", "yyyy" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime birthDate);
             return new PatientFull()
             {
                 CodiceFiscale = patient.Identifier.Find(id => id.System.Equals(FHIRConstants._Identifier_CodiceFiscale)).Value,
@@ -103,7 +103,7 @@ namespace Eu.Teltaza.MillePatients
             catch (Exception e)
             {
                 IEnumerable<IGrouping<string, PatientFull>> grouped = patList
-                    .GroupBy(p => p.CodiceFiscale)
+                    .GroupBy(p => p.CodiceFiscale, StringComparer.OrdinalIgnoreCase)
                     .Where(g => g.Count() > 1);
 
                 if (grouped.Count() > 0)
@@ -112,7 +112,7 @@ namespace Eu.Teltaza.MillePatients
                     LogError("Verificare presenza di PAZIENTI DUPLICATI CF= " + msg + ", ma causa differenze in IdentificativoInterno e/o IdAnagraficoDiProgetto");
                 }
 
-                throw e;
+                throw;
             }
 
             return result;

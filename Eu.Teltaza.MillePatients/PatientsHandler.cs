@@ -138,7 +138,7 @@ namespace Eu.Teltaza.MillePatients
             catch (Exception ex)
             {
                 LogError(ex.Message, ex);
-                throw ex;
+                throw;
             }
             return retValue;
         }
