@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -23,8 +24,13 @@ namespace Eu.Teltaza.Mille.LSTP
             {
                 string xsl = Path.GetFileNameWithoutExtension(args[i]);
                 var type = module.DefineType(name.Name + "." + xsl + "." + xsl, TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.Abstract);
+                CompilerErrorCollection errors;
                 using (var reader = XmlReader.Create(args[i]))
-                    XslCompiledTransform.CompileToType(reader, new XsltSettings(true, false), new XmlUrlResolver(), false, type, Path.Combine(Path.GetTempPath(), xsl + ".script.dll"));
+                    errors = XslCompiledTransform.CompileToType(reader, new XsltSettings(true, false), new XmlUrlResolver(), false, type, Path.Combine(Path.GetTempPath(), xsl + ".script.dll"));
+                foreach (CompilerError error in errors)
+                    Console.Error.WriteLine(error);
+                if (errors.HasErrors)
+                    return 1;
                 type.CreateType();
             }
             assembly.Save(Path.GetFileName(output));
