@@ -21,7 +21,7 @@ namespace Example
 
         public static int Main(string[] args)
         {
-            if (args.Length < 2)
+            if (args.Length < 2 || args[0].StartsWith("cancel") && args.Length < 3)
             {
                 Console.WriteLine(Usage);
                 return 2;
