@@ -178,7 +178,7 @@ namespace Eu.Teltaza.MilleCommons.FhirManager
             if (!string.IsNullOrEmpty(this.Base64SamlToken)) e.RawRequest.Headers.Add("Authorization", "Basic " + this.Base64SamlToken);
             if (this.Certificate != null)
                 e.RawRequest.ClientCertificates.Add(this.Certificate);
-            e.RawRequest.Timeout = this.Timeout;
+            if (m_Timeout > 0) e.RawRequest.Timeout = m_Timeout;
 
             try
             {
