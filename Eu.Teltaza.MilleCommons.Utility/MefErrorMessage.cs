@@ -74,7 +74,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                 {
                     throw new MefException(MefErrorType.Unauthorized, MefErrorMessage.MSG_SERV_AUTHENTICATION_ERROR);
                 }
-                else if (ex.Message.ToLower().Contains("timeout") || ex.Message.ToLower().Contains("timed out"))
+                else if (ex.Message.ToLower().Contains("timeout") || ex.Message.ToLower().Contains(MSG_COMM_NON_RAGG))
                 {
                     throw new MefException(MefErrorType.ServerUnreachable, MefErrorMessage.MSG_SERV_NON_RAGG_TIMEOUT);
                 }

@@ -243,7 +243,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     buttonYes.Width = buttonWidth;
                     buttonYes.BringToFront();
                     buttonYes.Text = "Sì";
-                    buttonYes.Top = label.Top + label.Height + link.Height + 5 + tabHeight;
+                    buttonYes.Top = buttonOk.Top;
                     buttonYes.Click += new EventHandler(OnButtonYesClick);
 
                     Button buttonNo = new Button();
@@ -251,7 +251,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     buttonNo.Width = buttonWidth;
                     buttonNo.BringToFront();
                     buttonNo.Text = "No";
-                    buttonNo.Top = label.Top + label.Height + link.Height + 5 + tabHeight;
+                    buttonNo.Top = buttonOk.Top;
                     buttonNo.Click += new EventHandler(OnButtonNoClick);
 
                     int buttonsWidths ;
@@ -290,8 +290,7 @@ namespace Eu.Teltaza.MilleCommons.Utility
                     topmostForm.Controls.Add(link);
 
                     topmostForm.Height += link.Height + 20;
-                    if (link.Width + link.Left + tabWidth + formBorderWidth > formWidth)
-                        formWidth = link.Width + link.Left + tabWidth + formBorderWidth;
+                    formWidth = Math.Max(formWidth, link.Width + link.Left + tabWidth + formBorderWidth);
 
                     topmostForm.Text = title;
                     topmostForm.ControlBox = false;
